@@ -1,0 +1,31 @@
+using Ibis.Pause;
+using UnityEngine;
+
+public class PausableTest : MonoBehaviour, IPausable
+{
+    private Rigidbody rigidbody;
+
+    private void Awake()
+    {
+        rigidbody = GetComponent<Rigidbody>();
+        // Subscribes in Awake but unsubscribes in OnDisable, so re-enabling does not subscribe
+        // again.
+        PauseManager.Suscribe(this);
+    }
+
+    private void OnDisable()
+    {
+        PauseManager.Unsuscribe(this);
+    }
+
+    public void Pause()
+    {
+        // Kinematic bodies ignore forces, which holds the body still while paused.
+        rigidbody.isKinematic = true;
+    }
+
+    public void Unpause()
+    {
+        rigidbody.isKinematic = false;
+    }
+}
