@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
-[RequireComponent(typeof(Button))]
+[RequireComponent(typeof(UnityEngine.UI.Button))]
 public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
     // === GLOBAL TIMING CONTROLS ===
@@ -224,11 +224,11 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
     private bool pendingMouseOverChange = false;
     private bool targetMouseOverState = false;
 
-    private Button button;
+    private UnityEngine.UI.Button button;
 
     private void Awake()
     {
-        if (button == null) button = GetComponent<Button>();
+        if (button == null) button = GetComponent<UnityEngine.UI.Button>();
         
         rectTransform = GetComponent<RectTransform>();
         if (rectTransform != null)
@@ -322,7 +322,7 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
     private void OnValidate() 
     {
-        if (button == null) button = GetComponent<Button>();
+        if (button == null) button = GetComponent<UnityEngine.UI.Button>();
 
         // In edit mode, this pushes the serialized initial scale and colour onto the object so the
         // inspector values show at once, unless preview is on.

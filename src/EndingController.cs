@@ -12,6 +12,6 @@ public class EndingController : MonoBehaviour
     private void Start()
     {
         DialogueManager.Instance.StartDialogue(DialogueNode);
-        AudioManager._Instance.PlayMusicAtCurrentTime(MusicTrack);
+        Ibis.Audio.AudioManager._Instance.PlayMusicAtCurrentTime(MusicTrack);
     }
 }

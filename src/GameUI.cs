@@ -13,11 +13,11 @@ public class GameUI : MonoBehaviour
     
     [SerializeField] private GameObject pauseCanvas;
     [SerializeField] private GameObject optionsCanvas;
-    [SerializeField] private Button optionsButton;
-    [SerializeField] private Button resumeButton;
-    [SerializeField] private Button quitButton;
-    [SerializeField] private Button quitAppButton;
-    [SerializeField] private Button backButton;
+    [SerializeField] private UnityEngine.UI.Button optionsButton;
+    [SerializeField] private UnityEngine.UI.Button resumeButton;
+    [SerializeField] private UnityEngine.UI.Button quitButton;
+    [SerializeField] private UnityEngine.UI.Button quitAppButton;
+    [SerializeField] private UnityEngine.UI.Button backButton;
 
     /// <summary>
     /// Both panels start hidden so nothing shows before the current game state is read in Start.
@@ -51,7 +51,7 @@ public class GameUI : MonoBehaviour
     /// </summary>
     void Start()
     {
-        if (GameManager.Instance)
+        if (TorriVel.Management.GameManager.Instance)
         {
             UpdateUIBasedOnCurrentState();
         }
@@ -59,7 +59,7 @@ public class GameUI : MonoBehaviour
     
     void UpdateUIBasedOnCurrentState()
     {
-        if (GameManager.Instance.gameState == GameState.Paused)
+        if (TorriVel.Management.GameManager.Instance.gameState == GameState.Paused)
         {
             ShowPauseMenu();
         }
@@ -140,9 +140,9 @@ public class GameUI : MonoBehaviour
 
     private void ResumeGame()
     {
-        if (GameManager.Instance)
+        if (TorriVel.Management.GameManager.Instance)
         {
-            GameManager.Instance.ResumeGame();
+            TorriVel.Management.GameManager.Instance.ResumeGame();
         }
     }
 
@@ -223,9 +223,9 @@ public class GameUI : MonoBehaviour
     /// </summary>
     void QuitToMainMenu()
     {
-        if (GameManager.Instance)
+        if (TorriVel.Management.GameManager.Instance)
         {
-            GameManager.Instance.ResumeGame();
+            TorriVel.Management.GameManager.Instance.ResumeGame();
             Debug.Log("[GameUI] Resumiendo juego antes de ir al Main Menu");
         }
         

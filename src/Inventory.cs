@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using NaughtyAttributes;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// A ScriptableObject asset, so runtime changes can outlive play mode in the Editor.

@@ -8,12 +8,12 @@ using UnityEngine.UI;
 /// </summary>
 public class MenuManager : MonoBehaviour
 {
-    [SerializeField] private Button playButton;
-    [SerializeField] private Button exitButton;
-    [SerializeField] private Button dravivoButton;
-    [SerializeField] private Button zallalinButton;
-    [SerializeField] private Button meldaraButton;
-    [SerializeField] private Button obnorixButton;
+    [SerializeField] private UnityEngine.UI.Button playButton;
+    [SerializeField] private UnityEngine.UI.Button exitButton;
+    [SerializeField] private UnityEngine.UI.Button dravivoButton;
+    [SerializeField] private UnityEngine.UI.Button zallalinButton;
+    [SerializeField] private UnityEngine.UI.Button meldaraButton;
+    [SerializeField] private UnityEngine.UI.Button obnorixButton;
 
     /// <summary>
     /// Every button has to be assigned in the inspector, because Awake calls AddListener on each

@@ -7,14 +7,14 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// Requires a button component to be attached to the object it is attached to.
 /// </summary>
-[RequireComponent(typeof(Button))]
+[RequireComponent(typeof(UnityEngine.UI.Button))]
 public class SoundButton : MonoBehaviour, IPointerEnterHandler
 {
 #region Private Fields
 
     [SerializeField] private EventReference onClickSfx;
     [SerializeField] private EventReference onHoverSfx;
-    private Button button;
+    private UnityEngine.UI.Button button;
 
 #endregion
 
@@ -25,7 +25,7 @@ public class SoundButton : MonoBehaviour, IPointerEnterHandler
     /// </summary>
     private void Awake()
     {
-        button = GetComponent<Button>();
+        button = GetComponent<UnityEngine.UI.Button>();
 
         // Added only in Awake, with no matching RemoveListener; the listener lives as long as the
         // Button, which sits on the same object and goes away with it.
@@ -63,7 +63,7 @@ public class SoundButton : MonoBehaviour, IPointerEnterHandler
         // Editor-time lookup so the reference is filled before Awake runs; RequireComponent
         // guarantees a Button exists.
         if (button == null)
-            button = GetComponent<Button>();
+            button = GetComponent<UnityEngine.UI.Button>();
     }
 
 #endregion

@@ -10,7 +10,7 @@ public class TitleController : MonoBehaviour
 
     private void Start()
     {
-        AudioManager._Instance.PlayMusic("Inicio");
+        Ibis.Audio.AudioManager._Instance.PlayMusic("Inicio");
     }
 
     /// <summary>

@@ -64,10 +64,3 @@ public class TopDownPlayerInput : MonoBehaviour
         Player.StopUsingMasks();
     }
 }
-public enum MaskType
-{
-    None,
-    WaterMask,
-    JumpMask,
-    DarkMask
-}

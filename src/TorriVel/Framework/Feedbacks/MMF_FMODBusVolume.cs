@@ -2,7 +2,6 @@ using System.Collections;
 using MoreMountains.Feedbacks;
 using TorriVel.Framework.Feedbacks;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace TorriVel.Framework.Feedbacks
 {
