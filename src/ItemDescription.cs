@@ -3,9 +3,15 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// Has no behaviour; both methods are empty.
+/// Holds the text DescriptionManager shows while this object is carried.
 /// </summary>
-public class ItemDescription : MonoBehaviour
+public class ItemDescription : MonoBehaviour, IDescription
 {
+    [TextArea] [SerializeField] private string description;
+
+    // Explicit, because a member cannot share the name of its class.
+    string IDescription.ItemDescription => description;
+
     // Start is called once before the first execution of Update after the MonoBehaviour is created
     void Start()
     {

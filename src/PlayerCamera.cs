@@ -56,6 +56,7 @@ public class PlayerCamera : MonoBehaviour
     private void Start()
     {
         InitializeCamera();
+        if (lockCursorOnStart) SetCursorLock(true);
     }
 
     private void OnEnable()
@@ -242,14 +243,22 @@ public class PlayerCamera : MonoBehaviour
     
     private void HandleCursorToggle()
     {
+        if (Input.GetKeyDown(toggleCursorKey))
+            ToggleCursorLock();
     }
     
+    /// <summary>
+    /// A locked cursor is hidden; an unlocked one is free and visible.
+    /// </summary>
     private void SetCursorLock(bool lockCursor)
     {
+        Cursor.lockState = lockCursor ? CursorLockMode.Locked : CursorLockMode.None;
+        Cursor.visible = !lockCursor;
     }
     
     private void ToggleCursorLock()
     {
+        SetCursorLock(!IsCursorLocked);
     }
 
     #endregion

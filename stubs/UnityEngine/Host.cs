@@ -16,9 +16,15 @@ namespace UnityEngine
         /// <summary>Resets run once by Reset, for stand-ins that keep state of their own.</summary>
         private static readonly List<Action> resetHooks = new List<Action>();
 
-        /// <summary>A fresh world: no objects, no scenes but an empty one, time at zero, no input.</summary>
+        /// <summary>
+        /// A fresh world: no objects, no scenes but an empty one, time at zero, no input. The old
+        /// world's objects are destroyed first (OnDisable/OnDestroy run), so the game's static
+        /// instances and subscriptions let go of them.
+        /// </summary>
         public static void Reset()
         {
+            World old = World.Current;
+            foreach (GameObject root in old.AllObjects.Where(g => g.transform.parent == null).ToList()) old.DestroyNow(root);
             World.Current = new World();
             Time.ResetState();
             Input.ResetState();
@@ -170,6 +176,10 @@ namespace UnityEngine
             if (type.IsEnum) return Enum.ToObject(type, value);
             return Convert.ChangeType(value, type);
         }
+
+        /// <summary>An Input System action, as PlayerInput's messages deliver it: "On" + action with its value (a press is 1).</summary>
+        public static void SendAction(GameObject target, string action, object value = null)
+            => target.SendMessage("On" + action, new UnityEngine.InputSystem.InputValue(value ?? 1f), SendMessageOptions.DontRequireReceiver);
 
         /// <summary>The pointer moves onto a UI object: its IPointerEnterHandlers hear it.</summary>
         public static void PointerEnter(GameObject target) => Pointer<IPointerEnterHandler>(target, (h, e) => h.OnPointerEnter(e));

@@ -119,7 +119,9 @@ namespace UnityEngine
 
         private static GameObject CopyObject(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var copy = source.transform is RectTransform
+                ? new GameObject(source.name, typeof(RectTransform)) { tag = source.tag, layer = source.layer }
+                : new GameObject(source.name) { tag = source.tag, layer = source.layer };
             if (!source.activeSelf) copy.SetActive(false);
             map[source] = copy;
             map[source.transform] = copy.transform;
@@ -154,6 +156,11 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out Object mapped) ? mapped : o;
                 case string _: return value;
+                case UnityEventBase _: return Activator.CreateInstance(value.GetType());
+                case IDictionary dictionary:
+                    var newDictionary = (IDictionary)Activator.CreateInstance(value.GetType());
+                    foreach (DictionaryEntry entry in dictionary) newDictionary[CopyValue(entry.Key, map)] = CopyValue(entry.Value, map);
+                    return newDictionary;
                 case Array array:
                     var newArray = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (int i = 0; i < array.Length; i++) newArray.SetValue(CopyValue(array.GetValue(i), map), i);

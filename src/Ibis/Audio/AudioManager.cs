@@ -126,14 +126,13 @@ namespace Ibis.Audio
         }
 
         /// <summary>
-        /// This looks the key up in the SFX list, not the music list; it returns -1 when the key is
-        /// missing.
+        /// Length in seconds of the music clip under this key; -1 when the key is missing.
         /// </summary>
         public float GetMusicLength(string key)
         {
-            if (AudioList.TryGetSFX(key, out SFXClipData sfx))
+            if (AudioList.TryGetMusic(key, out MusicClipData music))
             {
-                return sfx.AudioClip.length;
+                return music.AudioClip.length;
             }
             else
             {

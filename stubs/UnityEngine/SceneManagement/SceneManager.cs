@@ -157,19 +157,19 @@ namespace UnityEngine.SceneManagement
             op.Complete();
         }
 
+        /// <summary>Single mode unloads the old scenes first, so the new scene's Awake finds them gone.</summary>
         private static void Load(string sceneName, LoadSceneMode mode)
         {
             var data = new SceneData(sceneName, BuildOrder.IndexOf(sceneName));
-            List<SceneData> old = mode == LoadSceneMode.Single ? W.Scenes.ToList() : new List<SceneData>();
-            W.Scenes.Add(data);
-            Build(data, Builders[sceneName]);
+            SceneData previous = W.ActiveScene;
             if (mode == LoadSceneMode.Single)
             {
-                SceneData previous = W.ActiveScene;
-                W.ActiveScene = data;
-                foreach (SceneData s in old) Unload(s);
-                activeSceneChanged?.Invoke(new Scene(previous), new Scene(data));
+                foreach (SceneData s in W.Scenes.ToList()) Unload(s);
             }
+            W.Scenes.Add(data);
+            if (mode == LoadSceneMode.Single) W.ActiveScene = data;
+            Build(data, Builders[sceneName]);
+            if (mode == LoadSceneMode.Single) activeSceneChanged?.Invoke(new Scene(previous), new Scene(data));
             sceneLoaded?.Invoke(new Scene(data), mode);
         }
 
@@ -201,6 +201,7 @@ namespace UnityEngine.SceneManagement
             W.Scenes.Remove(data);
             data.isLoaded = false;
             if (W.ActiveScene == data && W.Scenes.Count > 0) W.ActiveScene = W.Scenes[0];
+            else if (W.ActiveScene == data) W.ActiveScene = null;
             sceneUnloaded?.Invoke(new Scene(data));
         }
     }
