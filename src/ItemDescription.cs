@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Has no behaviour; both methods are empty.
 /// Holds the text DescriptionManager shows while this object is carried.
 /// </summary>
 public class ItemDescription : MonoBehaviour, IDescription

@@ -37,6 +37,8 @@ namespace UnityEngine
             SceneManager.Builders.Clear();
             SceneManager.BuildOrder.Clear();
             Application.OpenedUrls.Clear();
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            Application.version = "1.0";
             foreach (Action hook in resetHooks.ToArray()) hook();
         }
 

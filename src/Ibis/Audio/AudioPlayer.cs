@@ -48,6 +48,7 @@ namespace Ibis.Audio
         public void Play(ClipData clip)
         {
             clipVolume = clip.BaseVolume;
+            audioSource.volume = Volume;
             audioSource.clip = clip.AudioClip;
             ClipSetup(clip);
             PlayClip();
