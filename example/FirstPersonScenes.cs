@@ -93,7 +93,7 @@ namespace Example
             ExtendedEventEmitter pick = Emitter("PickItem", player.transform, "event:/Player/PickItem");
 
             var movement = Kit.Add<PlayerMovement>(player, ("footstepsAudioEmitter", steps));
-            var look = Kit.Add<PlayerCamera>(player, ("playerTransform", player.transform), ("pitchTransform", view.transform));
+            var look = Kit.Add<PlayerCamera>(player, ("playerTransform", player.transform), ("pitchTransform", view.transform), ("toggleCursorKey", KeyCode.Tab));
             MMF_Player equip = Feedbacks("LenseEquipFeedback", player.transform,
                 new MMF_FMODPlayOneShot { EventReference = EventReference.Find("event:/Lens/Equip") },
                 new MMF_FMODNamedInstance { InstanceName = "LensHum", EventReference = EventReference.Find("event:/Lens/Hum") },

@@ -124,7 +124,7 @@ namespace Example
             Vector3 p = player.transform.position;
             string text = $"({p.x:0.00}, {p.y:0.00}, {p.z:0.00})";
             var topDown = player.GetComponent<TopDownPlayer>();
-            if (!topDown) return text;
+            if (!topDown) return text + $" facing {player.transform.eulerAngles.y:0}";
             text += $" mask {topDown.MaskList[topDown.CurrentMaskIndex]}{(topDown.UsingMask ? " (worn)" : "")}, essence {topDown.CurrentEssence:0.0}/{topDown.PlayerData.MaxEssence:0}";
             string reach = string.Join(", ", new Component[] { topDown.Hitbox.interactableObject, topDown.Hitbox.pickup }.Where(c => c).Select(c => c.name));
             if (reach.Length > 0) text += $"; in reach: {reach}";

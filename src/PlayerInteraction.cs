@@ -637,7 +637,7 @@ public class PlayerInteraction : MonoBehaviour
             if (isUsingLense)
             {
                 // Si el lente actual es diferente al que ya está equipado, no permitir equipar
-                if (currentLenseItem != itemInHand?.GetComponent<LenseItem>())
+                if (itemInHand?.GetComponent<LenseItem>() != null && currentLenseItem != itemInHand.GetComponent<LenseItem>())
                 {
                     OnLenseEquipBlocked?.Invoke();
                     if (debugMode) Debug.Log($"[Raycast] Intento de equipar lense con otro ya equipado");

@@ -1,6 +1,8 @@
 // Stand-in for Unity's physics (engine stand-in; no Unity here), plain: box colliders in 2D and 3D,
 // raycasts by layer mask, trigger enter/exit messages, bodies moved by their velocity each fixed step,
-// and a CharacterController whose ground is y = 0. No solver, no collisions between bodies.
+// and a CharacterController whose ground is y = 0. No solver: a dynamic 2D body with its own solid
+// collider is stopped, axis by axis, by other objects' solid colliders; a 3D body on the ground
+// (y = 0) loses its horizontal speed to friction. Nothing else collides.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -322,6 +324,8 @@ namespace UnityEngine
     /// <summary>The fixed step: bodies move by their velocity, then trigger contacts are compared with the last step's.</summary>
     internal static class PhysicsWorld
     {
+        /// <summary>The sliding friction of Unity's default physics material.</summary>
+        private const float GroundFriction = 0.6f;
         internal static readonly HashSet<(int, int)> Ignored = new HashSet<(int, int)>();
         private static HashSet<(Component, Component)> contacts = new HashSet<(Component, Component)>();
 
@@ -393,7 +397,7 @@ namespace UnityEngine
             foreach (Rigidbody2D body in All<Rigidbody2D>())
             {
                 if (!body.destroyed && body.simulated && body.gameObject.activeInHierarchy && body.bodyType != RigidbodyType2D.Static)
-                    body.position += body.linearVelocity * dt;
+                    Move2D(body, body.linearVelocity * dt);
             }
             foreach (Rigidbody body in All<Rigidbody>())
             {
@@ -403,7 +407,8 @@ namespace UnityEngine
                 if (p.y < 0f && body.transform.position.y >= 0f)
                 {
                     p.y = 0f;
-                    body.linearVelocity = new Vector3(body.linearVelocity.x, 0f, body.linearVelocity.z);
+                    Vector3 flat = new Vector3(body.linearVelocity.x, 0f, body.linearVelocity.z);
+                    body.linearVelocity = Vector3.MoveTowards(flat, Vector3.zero, GroundFriction * -Physics.gravity.y * dt);
                 }
                 body.transform.position = p;
             }
@@ -421,6 +426,36 @@ namespace UnityEngine
             foreach (var pair in previous.Where(p => !now.Contains(p)).ToList()) SendPair(pair, "Exit");
             foreach (var pair in now.Where(p => !previous.Contains(p)).ToList()) SendPair(pair, "Enter");
         }
+
+        /// <summary>
+        /// A dynamic body whose own object has a solid collider moves one axis at a time; an axis whose
+        /// move would overlap another object's solid collider is not made and its speed is lost. Solids
+        /// it already overlaps don't stop it, so it can move out of them.
+        /// </summary>
+        private static void Move2D(Rigidbody2D body, Vector2 motion)
+        {
+            Collider2D self = body.bodyType == RigidbodyType2D.Dynamic ? body.GetComponents<Collider2D>().FirstOrDefault(c => c.Live && !c.isTrigger) : null;
+            if (self == null)
+            {
+                body.position += motion;
+                return;
+            }
+            var solids = All<Collider2D>().Where(c => c.Live && !c.isTrigger && c.attachedRigidbody != body && !Overlap2D(self.bounds, c.bounds)).ToList();
+            for (int axis = 0; axis < 2; axis++)
+            {
+                Vector3 before = body.transform.position;
+                Vector2 step = Vector2.zero;
+                step[axis] = motion[axis];
+                body.position += step;
+                if (!solids.Any(c => Overlap2D(self.bounds, c.bounds))) continue;
+                body.transform.position = before;
+                Vector2 velocity = body.linearVelocity;
+                velocity[axis] = 0f;
+                body.linearVelocity = velocity;
+            }
+        }
+
+        private static bool Overlap2D(Bounds a, Bounds b) => a.min.x < b.max.x && a.max.x > b.min.x && a.min.y < b.max.y && a.max.y > b.min.y;
 
         private static (Component, Component) Ordered(Component a, Component b) => a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
 

@@ -206,6 +206,13 @@ namespace Game.Tests
                 foreach (string field in new[] { "optionsButton", "resumeButton", "quitButton", "backButton" })
                     Host.Set(ui, field, buttons[field] = Make<UIButton>(field, (field == "backButton" ? options : pause).transform));
             });
+            Host.RegisterScene("Gameplay", () =>
+            {
+                look = Make<PlayerCamera>("Player");
+                Host.Set(look, "playerTransform", look.transform);
+                Host.Set(look, "pitchTransform", Make<Camera>("Camera", look.transform).transform);
+                Host.Set(look, "toggleCursorKey", KeyCode.Tab);
+            });
             Go("Gameplay");
             Assert.Equal(GameState.Gameplay, gm.gameState);
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
@@ -222,6 +229,12 @@ namespace Game.Tests
             Assert.Equal(GameState.Gameplay, gm.gameState);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(pause.activeSelf || Cursor.visible);
+            Host.TapKey(KeyCode.Escape);
+            Host.TapKey(KeyCode.Escape);
+            Assert.Equal(GameState.Gameplay, gm.gameState);
+            Host.MoveMouse(45f, 0f);
+            Host.Wait(1f);
+            Assert.InRange(look.CurrentYaw, 10f, 90f);
             Host.TapKey(KeyCode.Escape);
             Host.Click(buttons["quitButton"].gameObject);
             Host.Wait(0.3f);
@@ -307,6 +320,9 @@ namespace Game.Tests
             Assert.False(key.GetComponent<Rigidbody>().isKinematic);
             Assert.Equal(2f, key.GetComponent<Rigidbody>().linearVelocity.z, 0.001f);
             Assert.True(Quaternion.Angle(hand.localRotation, Quaternion.identity) < 0.01f);
+            Host.Wait(2f);
+            Assert.Equal(Vector3.zero, key.GetComponent<Rigidbody>().linearVelocity);
+            Assert.InRange(Vector3.Distance(cam.transform.position, key.transform.position), 1f, Host.Get<float>(interaction, "rayDistance"));
         }
 
         [Theory]
@@ -474,12 +490,15 @@ namespace Game.Tests
                 bridge.enabled = false;
             });
             Host.Step();
+            int blocked = 0;
+            interaction.OnLenseEquipBlocked += () => blocked++;
             Host.TapKey(KeyCode.E);
             Host.Wait(0.5f);
             Assert.False(interaction.IsLenseEquipped);
             TurnHeldItem();
             Host.Wait(1.2f);
             Assert.True(interaction.IsLenseEquipped);
+            Assert.Equal(0, blocked);
             Assert.Same(cam.transform, red.transform.parent);
             Assert.NotEqual(0, cam.cullingMask & (1 << 9));
             Assert.True(bridge.enabled);

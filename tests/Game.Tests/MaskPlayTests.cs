@@ -273,6 +273,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RocksStopTheWalkShortOfThemAndTheJumpMaskCarriesThePlayerOver()
+        {
+            bool left = false;
+            Scene(() =>
+            {
+                Put<BoxCollider2D>("Rocks", 0f, 2f, 8);
+                var exit = Put<Trigger2DAction>("Exit", 0f, 4.5f, trigger: true);
+                exit.Tag = "Player";
+                exit.OnTriggerEnterEvent.AddListener(() => left = true);
+            }, Mask(MaskType.JumpMask));
+            player.MoveSpeed = 200f;
+            Send("Move", new Vector2(0f, 1f));
+            Host.Wait(1.5f);
+            Send("Move", Vector2.zero);
+            Assert.InRange(body.transform.position.y, 1.1f, 1.25f);
+            Assert.False(left);
+            Send("NextMask");
+            Send("MaskAction");
+            Host.Wait(0.6f);
+            Assert.InRange(body.transform.position.y, 3.1f, 3.25f);
+        }
+
+        [Fact]
         public void JumpNeedsAnObstacleOnTheObstacleLayer()
         {
             Scene(() => Put<BoxCollider2D>("Bush", 0.8f, 0f, 9), Mask(MaskType.JumpMask));
