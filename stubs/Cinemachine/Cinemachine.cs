@@ -54,8 +54,6 @@ namespace Unity.Cinemachine
         public class Target
         {
             public Transform Object;
-            public float Weight = 1f;
-            public float Radius = 0.5f;
         }
 
         public List<Target> Targets = new List<Target>();

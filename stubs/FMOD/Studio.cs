@@ -181,13 +181,6 @@ namespace FMOD.Studio
             s.Attributes = attributes;
             return RESULT.OK;
         }
-
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            InstanceState s = State;
-            attributes = s?.Attributes ?? default;
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
     }
 
     /// <summary>An event as the bank describes it.</summary>
@@ -221,12 +214,6 @@ namespace FMOD.Studio
             EventDef e = Def;
             path = e?.Path;
             return e == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT getParameterDescriptionByName(string name, out PARAMETER_DESCRIPTION parameter)
-        {
-            EventDef e = Def;
-            return Describe(e, e == null ? null : Bank.Parameter(e.Parameters, name), out parameter);
         }
 
         public RESULT getParameterDescriptionByID(PARAMETER_ID id, out PARAMETER_DESCRIPTION parameter)
@@ -276,13 +263,6 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
-        public RESULT getMute(out bool mute)
-        {
-            BusState b = State;
-            mute = b != null && b.Muted;
-            return b == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
         public RESULT setPaused(bool paused)
         {
             BusState b = State;
@@ -304,12 +284,6 @@ namespace FMOD.Studio
     public struct System
     {
         public bool isValid() => true;
-
-        public RESULT getEvent(string path, out EventDescription description)
-        {
-            description = new EventDescription(Bank.Event(path)?.Path);
-            return description.path == null ? RESULT.ERR_EVENT_NOTFOUND : RESULT.OK;
-        }
 
         public RESULT getBus(string path, out Bus bus)
         {

@@ -43,7 +43,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     /// <summary>Loading here is immediate, so the handle is done from the start; a coroutine yielding it goes on at once.</summary>
     public struct AsyncOperationHandle : IEnumerator
     {
-        public bool IsDone => true;
         public object Current => null;
         public bool MoveNext() => false;
         public void Reset() { }

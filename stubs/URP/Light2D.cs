@@ -4,7 +4,6 @@ namespace UnityEngine.Rendering.Universal
 {
     public class Light2D : Behaviour
     {
-        [field: SerializeField] public float pointLightInnerRadius { get; set; }
         [field: SerializeField] public float pointLightOuterRadius { get; set; } = 1f;
         [field: SerializeField] public float intensity { get; set; } = 1f;
         [field: SerializeField] public Color color { get; set; } = Color.white;

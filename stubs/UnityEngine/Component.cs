@@ -89,8 +89,6 @@ namespace UnityEngine
 
     public partial class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new ArgumentNullException(nameof(routine));
@@ -109,19 +107,10 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => World.Current.StopCoroutine(this, routine);
 
-        public void StopAllCoroutines() => World.Current.StopCoroutinesOf(this);
-
-        public void Invoke(string methodName, float time) => World.Current.Invokes.Add(new World.PendingInvoke(this, methodName, Time.time + time, -1f));
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-            => World.Current.Invokes.Add(new World.PendingInvoke(this, methodName, Time.time + time, repeatRate));
+        public void Invoke(string methodName, float time) => World.Current.Invokes.Add(new World.PendingInvoke(this, methodName, Time.time + time));
 
         public void CancelInvoke() => World.Current.Invokes.RemoveAll(i => i.Target == this);
 
         public void CancelInvoke(string methodName) => World.Current.Invokes.RemoveAll(i => i.Target == this && i.Method == methodName);
-
-        public bool IsInvoking(string methodName) => World.Current.Invokes.Exists(i => i.Target == this && i.Method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -161,23 +161,14 @@ namespace UnityEngine
     /// <summary>A load or unload that finishes over frames; progress stops at 0.9 while activation is held.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        private bool allowActivation = true;
-
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public int priority { get; set; }
-
-        public bool allowSceneActivation
-        {
-            get => allowActivation;
-            set => allowActivation = value;
-        }
+        public bool allowSceneActivation { get; set; } = true;
 
         public event Action<AsyncOperation> completed;
 
-        /// <summary>Advances one frame; the owner finishes it with Complete.</summary>
-        internal Func<AsyncOperation, bool> StepFrame;
-
+        /// <summary>The owner advances it each frame and finishes it here.</summary>
         internal void Complete()
         {
             progress = 1f;

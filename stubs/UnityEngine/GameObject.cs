@@ -36,7 +36,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && !isPrefab && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public Scene scene => new Scene(transform.root.gameObject.sceneData);
 
         public bool CompareTag(string t) => tag == t;
@@ -175,9 +174,6 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag)
             => World.Current.AllObjects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-            => World.Current.AllObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
         internal override void OnDestroyedByEngine()
         {

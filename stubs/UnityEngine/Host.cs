@@ -109,10 +109,7 @@ namespace UnityEngine
             if (Input.Held.Add(key)) Input.Down.Add(key);
         }
 
-        public static void ReleaseKey(KeyCode key)
-        {
-            if (Input.Held.Remove(key)) Input.Up.Add(key);
-        }
+        public static void ReleaseKey(KeyCode key) => Input.Held.Remove(key);
 
         /// <summary>Press, one frame, release: a key typed once.</summary>
         public static void TapKey(KeyCode key)
@@ -135,8 +132,6 @@ namespace UnityEngine
             Input.FrameAxes["Mouse X"] = dx;
             Input.FrameAxes["Mouse Y"] = dy;
         }
-
-        public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
 
         /// <summary>Sets a field by name as the inspector would: private ones and auto-property backing fields too.</summary>
         public static void Set(object target, string field, object value)

@@ -59,8 +59,6 @@ namespace UnityEngine
             World.Current.PendingDestroys.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj) => World.Current.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target is Component c ? c.gameObject : target as GameObject;

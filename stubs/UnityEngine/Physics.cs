@@ -13,13 +13,7 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        private bool enabledSelf = true;
-
-        public bool enabled
-        {
-            get => enabledSelf;
-            set => enabledSelf = value;
-        }
+        public bool enabled { get; set; } = true;
 
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
@@ -29,7 +23,7 @@ namespace UnityEngine
 
         public Bounds bounds => PhysicsWorld.WorldBox(transform, LocalBox);
 
-        internal bool Live => enabledSelf && !destroyed && gameObject.activeInHierarchy;
+        internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
     }
 
     public class BoxCollider : Collider
@@ -58,22 +52,7 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
 
-        public bool convex { get; set; }
         internal override Bounds LocalBox => sharedMesh != null ? sharedMesh.bounds : base.LocalBox;
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get; set; }
-
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction.normalized;
-        }
-
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public partial struct RaycastHit
@@ -94,7 +73,6 @@ namespace UnityEngine
         public Vector3 linearVelocity { get; set; }
         public Vector3 velocity { get => linearVelocity; set => linearVelocity = value; }
         public Vector3 angularVelocity { get; set; }
-        public bool detectCollisions { get; set; } = true;
 
         public Vector3 position
         {
@@ -117,7 +95,6 @@ namespace UnityEngine
         }
 
         public void MovePosition(Vector3 position) => transform.position = position;
-        public void Sleep() => linearVelocity = Vector3.zero;
     }
 
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -128,9 +105,6 @@ namespace UnityEngine
         public float height { get; set; } = 2f;
         public float radius { get; set; } = 0.5f;
         public Vector3 center { get; set; }
-        public float stepOffset { get; set; } = 0.3f;
-        public float slopeLimit { get; set; } = 45f;
-        public float skinWidth { get; set; } = 0.08f;
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
@@ -152,37 +126,15 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0f ? (target - start) / Time.deltaTime : Vector3.zero;
             return collisionFlags;
         }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(speed * Time.deltaTime + Vector3.down * 0.1f);
-            return isGrounded;
-        }
     }
 
     public static partial class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction)
-            => Raycast(origin, direction, out _, float.PositiveInfinity, DefaultRaycastLayers);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-            => Raycast(origin, direction, out _, maxDistance, DefaultRaycastLayers);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
-            => Raycast(origin, direction, out _, maxDistance, layerMask);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-            => Raycast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
             => Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -211,26 +163,18 @@ namespace UnityEngine
             if (ignore) PhysicsWorld.Ignored.Add(pair);
             else PhysicsWorld.Ignored.Remove(pair);
         }
-
-        public static bool GetIgnoreCollision(Collider a, Collider b) => PhysicsWorld.Ignored.Contains(PhysicsWorld.Pair(a, b));
     }
 
     public class Collider2D : Component
     {
-        private bool enabledSelf = true;
-
-        public bool enabled
-        {
-            get => enabledSelf;
-            set => enabledSelf = value;
-        }
+        public bool enabled { get; set; } = true;
 
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
         internal virtual Vector2 LocalSize => Vector2.one;
         public Bounds bounds => PhysicsWorld.WorldBox(transform, new Bounds(offset, new Vector3(LocalSize.x, LocalSize.y, 0f)));
-        internal bool Live => enabledSelf && !destroyed && gameObject.activeInHierarchy && (attachedRigidbody == null || attachedRigidbody.simulated);
+        internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy && (attachedRigidbody == null || attachedRigidbody.simulated);
     }
 
     public class BoxCollider2D : Collider2D
@@ -259,7 +203,6 @@ namespace UnityEngine
         public bool simulated { get; set; } = true;
         public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public RigidbodyType2D bodyType { get; set; }
-        public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
 
         public Vector2 position
@@ -284,16 +227,7 @@ namespace UnityEngine
 
     public static partial class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesStartInColliders { get; set; } = true;
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-            => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-            => Raycast(origin, direction, distance, DefaultRaycastLayers);
-
+        /// <summary>Triggers are hit, and a ray that starts inside a collider hits it at once (Unity's defaults).</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             RaycastHit2D result = default;
@@ -302,13 +236,11 @@ namespace UnityEngine
             foreach (Collider2D c in PhysicsWorld.All<Collider2D>())
             {
                 if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.isTrigger && !queriesHitTriggers) continue;
                 Bounds box = c.bounds;
                 box.center = new Vector3(box.center.x, box.center.y, 0f);
                 box.size = new Vector3(box.size.x, box.size.y, 1f);
                 if (box.Contains(new Vector3(origin.x, origin.y, 0f)))
                 {
-                    if (!queriesStartInColliders) continue;
                     result = new RaycastHit2D { collider = c, distance = 0f, point = origin, normal = -(Vector2)dir };
                     best = 0f;
                     continue;

@@ -14,10 +14,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; private set; }
         public static bool inFixedTimeStep { get; internal set; }
         internal static float fixedAccumulator;
@@ -46,7 +44,6 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> Down = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> Up = new HashSet<KeyCode>();
         internal static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
         internal static readonly Dictionary<string, float> FrameAxes = new Dictionary<string, float>();
 
@@ -61,19 +58,11 @@ namespace UnityEngine
         };
 
         public static Vector3 mousePosition { get; internal set; }
-        public static bool anyKey => Held.Count > 0;
-        public static bool anyKeyDown => Down.Count > 0;
 
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
-        public static bool GetMouseButton(int button) => Held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => Down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => Up.Contains(KeyCode.Mouse0 + button);
 
-        public static bool GetButton(string name) => ButtonKeys(name).Any(Held.Contains);
         public static bool GetButtonDown(string name) => ButtonKeys(name).Any(Down.Contains);
-        public static bool GetButtonUp(string name) => ButtonKeys(name).Any(Up.Contains);
 
         private static KeyCode[] ButtonKeys(string name)
         {
@@ -105,7 +94,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             Down.Clear();
-            Up.Clear();
             FrameAxes.Clear();
         }
 
@@ -117,7 +105,6 @@ namespace UnityEngine
             mousePosition = Vector3.zero;
         }
     }
-
 
     public static partial class Cursor
     {
@@ -136,12 +123,7 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static string version { get; internal set; } = "1.0";
-        public static string productName { get; internal set; } = "Game";
-        public static int targetFrameRate { get; set; } = -1;
-        public static string persistentDataPath => Path.Combine(Path.GetTempPath(), "unity-stand-in");
-        public static string dataPath => AppContext.BaseDirectory;
         internal static readonly List<string> OpenedUrls = new List<string>();
 
         /// <summary>Ends the host's loop; nothing else quits.</summary>
@@ -172,7 +154,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => values[key] = value;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
         public static void Save() { }
     }
@@ -202,9 +183,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }

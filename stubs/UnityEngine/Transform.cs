@@ -23,10 +23,7 @@ namespace UnityEngine
         }
 
         public Transform root => parentRef == null ? this : parentRef.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public bool hasChanged { get; set; }
 
         public Vector3 position
         {
@@ -88,8 +85,6 @@ namespace UnityEngine
         private static float SafeDivide(float a, float b) => b == 0f ? 0f : a / b;
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-        public Vector3 TransformVector(Vector3 vector) => rotation * Vector3.Scale(lossyScale, vector);
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
@@ -122,13 +117,6 @@ namespace UnityEngine
             Quaternion delta = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) localRotation = localRotation * delta;
             else rotation = delta * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion delta = Quaternion.AngleAxis(angle, axis);
-            position = point + delta * (position - point);
-            rotation = delta * rotation;
         }
 
         public void LookAt(Transform target) => LookAt(target.position);
@@ -176,30 +164,6 @@ namespace UnityEngine
                 if (current == null) return null;
             }
             return current;
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.parentRef)
-                if (t == other) return true;
-            return false;
-        }
-
-        public int GetSiblingIndex() => parentRef == null ? 0 : parentRef.children.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentRef == null) return;
-            parentRef.children.Remove(this);
-            parentRef.children.Insert(Mathf.Clamp(index, 0, parentRef.children.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray()) child.SetParent(null);
         }
 
         /// <summary>AddComponent&lt;RectTransform&gt; replaces the plain Transform, as Unity does.</summary>

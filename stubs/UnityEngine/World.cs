@@ -41,15 +41,13 @@ namespace UnityEngine
         {
             public readonly MonoBehaviour Target;
             public readonly string Method;
-            public float Time;
-            public readonly float Repeat;
+            public readonly float Time;
 
-            public PendingInvoke(MonoBehaviour target, string method, float time, float repeat)
+            public PendingInvoke(MonoBehaviour target, string method, float time)
             {
                 Target = target;
                 Method = method;
                 Time = time;
-                Repeat = repeat;
             }
         }
 
@@ -183,14 +181,8 @@ namespace UnityEngine
         {
             foreach (PendingInvoke inv in Invokes.Where(i => i.Time <= Time.time).OrderBy(i => i.Time).ToList())
             {
-                if (!inv.Target)
-                {
-                    Invokes.Remove(inv);
-                    continue;
-                }
-                if (inv.Repeat > 0f) inv.Time += inv.Repeat;
-                else Invokes.Remove(inv);
-                Messages.Send(inv.Target, inv.Method);
+                Invokes.Remove(inv);
+                if (inv.Target) Messages.Send(inv.Target, inv.Method);
             }
         }
 

@@ -63,8 +63,6 @@ namespace Yarn.Unity
             nextLine?.Cancel();
         }
 
-        public void RequestHurryUpLine() => hurryUp?.Cancel();
-
         /// <summary>Ends the dialogue now: the current line is cancelled, presenters complete, dialogue-complete fires.</summary>
         public YarnTask Stop()
         {

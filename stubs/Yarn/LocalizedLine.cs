@@ -35,8 +35,5 @@ namespace Yarn.Unity
     {
         public CancellationToken NextLineToken;
         public CancellationToken HurryUpToken;
-
-        public bool IsNextLineRequested => NextLineToken.IsCancellationRequested;
-        public bool IsHurryUpRequested => HurryUpToken.IsCancellationRequested;
     }
 }

@@ -53,13 +53,6 @@ namespace Yarn.Unity
             return WaitUntil(() => Time.realtimeSinceStartup >= end - 0.0001f, token);
         }
 
-        /// <summary>Resumes on the next frame.</summary>
-        public static YarnTask Yield()
-        {
-            int frame = Time.frameCount;
-            return WaitUntil(() => Time.frameCount > frame);
-        }
-
         public static YarnTask WhenAll(IEnumerable<YarnTask> tasks)
         {
             List<YarnTask> pending = tasks.Where(t => !t.IsCompleted || t.Source?.Error != null).ToList();

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out float v) ? v : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => (int)GetFloat(name);
         public void SetBool(string name, bool value) => parameters[name] = value ? 1f : 0f;
         public bool GetBool(string name) => GetFloat(name) != 0f;
 

@@ -128,12 +128,6 @@ namespace UnityEngine
             if (playing) paused = true;
         }
 
-        public void UnPause()
-        {
-            paused = false;
-            startedAt = Time.realtimeSinceStartup;
-        }
-
         public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
         public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -12,9 +12,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
     }
 
     public class BaseEventData
@@ -39,6 +36,5 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public GameObject pointerEnter { get; set; }
         public InputButton button { get; set; }
-        public int clickCount { get; set; } = 1;
     }
 }

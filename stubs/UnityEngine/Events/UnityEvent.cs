@@ -15,10 +15,6 @@ namespace UnityEngine.Events
     {
         private protected readonly List<Delegate> listeners = new List<Delegate>();
 
-        public int GetPersistentEventCount() => 0;
-
-        public void RemoveAllListeners() => listeners.Clear();
-
         private protected void Add(Delegate call)
         {
             if (call != null) listeners.Add(call);

@@ -74,17 +74,6 @@ namespace UnityEngine
 
         public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
 
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            int i = AddKey(key);
-            return i;
-        }
-
-        public void ClearKeys() => m_Keys.Clear();
-
         public float Evaluate(float time)
         {
             int n = m_Keys.Count;
@@ -133,11 +122,6 @@ namespace UnityEngine
                 default:
                     return time; // clamp: callers clamp to the end keys
             }
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)

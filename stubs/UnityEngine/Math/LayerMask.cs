@@ -44,33 +44,5 @@ namespace UnityEngine
             if (layer < 0 || layer > 31) throw new ArgumentOutOfRangeException(nameof(layer));
             s_LayerNames[layer] = name ?? string.Empty;
         }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31) return string.Empty;
-            return s_LayerNames[layer];
-        }
-
-        public static int NameToLayer(string layerName)
-        {
-            if (string.IsNullOrEmpty(layerName)) return -1;
-            for (int i = 0; i < s_LayerNames.Length; i++)
-            {
-                if (s_LayerNames[i] == layerName) return i;
-            }
-            return -1;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 }

@@ -7,14 +7,6 @@ namespace UnityEngine
         private static System.Random s_Rng = new System.Random();
         private static readonly object s_Lock = new object();
 
-        public static void InitState(int seed)
-        {
-            lock (s_Lock)
-            {
-                s_Rng = new System.Random(seed);
-            }
-        }
-
         private static double NextDouble()
         {
             lock (s_Lock)

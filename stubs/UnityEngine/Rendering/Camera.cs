@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         [field: SerializeField] public float fieldOfView { get; set; } = 60f;
         [field: SerializeField] public bool orthographic { get; set; }
-        [field: SerializeField] public float orthographicSize { get; set; } = 5f;
         [field: SerializeField] public float nearClipPlane { get; set; } = 0.3f;
         [field: SerializeField] public float farClipPlane { get; set; } = 1000f;
         [field: SerializeField] public float depth { get; set; }

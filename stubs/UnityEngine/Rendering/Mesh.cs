@@ -12,8 +12,6 @@ namespace UnityEngine
         private int[] triangleArray = new int[0];
 
         public Bounds bounds { get; set; }
-        public int vertexCount => vertexArray.Length;
-        public int subMeshCount => 1;
 
         public Vector3[] vertices
         {
@@ -50,11 +48,8 @@ namespace UnityEngine
             }
         }
 
-        public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
-        public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
         public void SetTriangles(int[] tris, int submesh) => triangles = tris;
         public void SetTriangles(List<int> tris, int submesh) => triangles = tris.ToArray();
-        public void MarkDynamic() { }
 
         public void Clear()
         {

@@ -12,7 +12,6 @@ namespace UnityEngine
 
         [field: SerializeField] public bool enabled { get; set; } = true;
         [field: SerializeField] public int sortingOrder { get; set; }
-        [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
 
         public Material sharedMaterial
         {
@@ -71,7 +70,6 @@ namespace UnityEngine
         [field: SerializeField] public Sprite sprite { get; set; }
         [field: SerializeField] public Color color { get; set; } = Color.white;
         [field: SerializeField] public bool flipX { get; set; }
-        [field: SerializeField] public bool flipY { get; set; }
     }
 
     public class MeshFilter : Component

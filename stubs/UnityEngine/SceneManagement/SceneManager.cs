@@ -38,7 +38,6 @@ namespace UnityEngine.SceneManagement
         public int handle => data?.handle ?? 0;
         public string path => data == null ? "" : $"Assets/Scenes/{data.name}.unity";
         public bool IsValid() => data != null;
-        public int rootCount => GetRootGameObjects().Length;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -65,8 +64,6 @@ namespace UnityEngine.SceneManagement
         private static World W => World.Current;
 
         public static int sceneCount => W.Scenes.Count;
-        public static int loadedSceneCount => W.Scenes.Count(s => s.isLoaded);
-        public static int sceneCountInBuildSettings => BuildOrder.Count;
 
         internal static void ResetState()
         {
@@ -90,8 +87,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) => new Scene(W.Scenes[index]);
 
         public static Scene GetSceneByName(string name) => new Scene(W.Scenes.FirstOrDefault(s => s.name == name));
-
-        public static Scene GetSceneByBuildIndex(int index) => new Scene(W.Scenes.FirstOrDefault(s => s.buildIndex == index));
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
 

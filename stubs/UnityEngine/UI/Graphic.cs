@@ -16,7 +16,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [field: SerializeField] public virtual Color color { get; set; } = Color.white;
-        [field: SerializeField] public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
 

@@ -98,8 +98,6 @@ namespace UnityEngine.UI
             set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
         }
 
-        public void SetValueWithoutNotify(float input) => Set(input, false);
-
         private void Set(float input, bool sendCallback)
         {
             float clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);
