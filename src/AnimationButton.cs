@@ -190,7 +190,7 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
     [Tooltip("Apply noise to rotation")]
     [SerializeField] private bool noiseAffectsRotation = true;
     [Tooltip("Maximum rotation deviation (in degrees) for each axis")]
-    [SerializeField] private Vector3 noiseRotationAmount = Vector3.zero * 5f;
+    [SerializeField] private Vector3 noiseRotationAmount = Vector3.one * 5f;
     [Tooltip("Apply noise to position")]
     [SerializeField] private bool noiseAffectsPosition = false;
     [Tooltip("Maximum position deviation for each axis")]
@@ -247,17 +247,16 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         buttonImage = GetComponent<Image>();
         if (colorAnimation)
         {
-            // cachedInitialColor is only set when an Image exists and colour animation is on at
-            // Awake; otherwise it stays default (clear), and any later fade back goes toward that.
-            if (buttonImage != null)
-                cachedInitialColor = initialColor;
+            // cachedInitialColor is set when colour animation is on at Awake, with or without an
+            // Image, since child images fade back toward it too; otherwise it stays default (clear).
+            cachedInitialColor = initialColor;
             
             if (affectChildrenImages)
                 childImages = GetComponentsInChildren<Image>();
         }
         
-        // Auto-revert scale on click if enabled
-        if (unScaleOnClick)
+        // Auto-revert scale on click if enabled; the same listener plays the click noise.
+        if (unScaleOnClick || enableClickNoise)
         {
             button.onClick.AddListener(() => 
             {
@@ -266,6 +265,8 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
                 {
                     PlayClickNoise();
                 }
+
+                if (!unScaleOnClick) return;
                 
                 // Under waitEndAnimation the click only queues the un-hover, which is then
                 // committed by HandlePendingMouseOverChange once the current state has settled.
@@ -313,9 +314,8 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         HandleNoiseAnimations();
         HandlePendingMouseOverChange();
         
-        // Preview forces the hover pose in play mode as well, since Update does not check the
-        // editor mode.
-        bool toTarget = previewAnimation || isMouseOver;
+        // Preview is for edit mode only, so it never forces the hover pose while playing.
+        bool toTarget = (previewAnimation && !Application.isPlaying) || isMouseOver;
         AnimateToState(toTarget);
         UpdateDebugInfo();
     }
@@ -377,18 +377,18 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         {
             Vector3 target = isMouseOver ? this.targetRotation : initialRotation;
             // Euler angles read back from a transform are normalised to 0..360, so a target of -10
-            // degrees reads as 350 and may never fall within threshold.
-            targetRotation = Vector3.Distance(useWorldRotation ? button.transform.eulerAngles : button.transform.localEulerAngles, target) < threshold;
+            // degrees reads as 350; the rotations are compared instead, as angle between them.
+            targetRotation = Quaternion.Angle(useWorldRotation ? button.transform.rotation : button.transform.localRotation, Quaternion.Euler(target)) < threshold;
         }
         
         if (colorAnimation)
         {
             Color target = isMouseOver ? this.targetColor : cachedInitialColor;
 
-            // This compares the grayscale of the colour difference, so two different colours with
-            // equal grayscale count as reached, and opposite channel differences can cancel. With
-            // no Image, white stands in as the current colour.
-            float d = Mathf.Abs(((buttonImage != null ? buttonImage.color : Color.white) - target).grayscale);
+            // This takes the largest channel difference, alpha included, so no channel can still be
+            // fading. With no Image, white stands in as the current colour.
+            Color difference = (buttonImage != null ? buttonImage.color : Color.white) - target;
+            float d = Mathf.Max(Mathf.Abs(difference.r), Mathf.Abs(difference.g), Mathf.Abs(difference.b), Mathf.Abs(difference.a));
             targetColor = d < threshold;
         }
 
@@ -498,13 +498,15 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
             ? this.targetRotation
             : initialRotation;
         
+        // The rotations are blended, not the Euler angles read back in 0..360, which would fight
+        // the wrap for a target outside that range.
         if (useWorldRotation)
         {
-            button.transform.eulerAngles = Vector3.Lerp(button.transform.eulerAngles, target, duration);
+            button.transform.rotation = Quaternion.Lerp(button.transform.rotation, Quaternion.Euler(target), duration);
         }
         else
         {
-            button.transform.localEulerAngles = Vector3.Lerp(button.transform.localEulerAngles, target, duration);
+            button.transform.localRotation = Quaternion.Lerp(button.transform.localRotation, Quaternion.Euler(target), duration);
         }
     }
 
@@ -742,7 +744,7 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
                 ) * (1f - noiseNormalizedTime);
                 
                 if (startupUseWorldPosition)
-                    rectTransform.position = (Vector2)startupAnimationStartWorldPos + noiseOffset;
+                    rectTransform.position = startupAnimationStartWorldPos + (Vector3)noiseOffset;
                 else
                     rectTransform.anchoredPosition = startupAnimationStartAnchoredPos + noiseOffset;
             }
@@ -831,7 +833,7 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
             // Position noise follows the hover setting useWorldPosition, not the startup one, and
             // uses rectTransform without a null check.
             if (useWorldPosition)
-                rectTransform.position = (Vector2)hoverNoiseStartWorldPos + noiseOffset;
+                rectTransform.position = hoverNoiseStartWorldPos + (Vector3)noiseOffset;
             else
                 rectTransform.anchoredPosition = hoverNoiseStartAnchoredPos + noiseOffset;
         }
@@ -891,7 +893,7 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
             ) * (1f - normalizedTime);
             
             if (useWorldPosition)
-                rectTransform.position = (Vector2)clickNoiseStartWorldPos + noiseOffset;
+                rectTransform.position = clickNoiseStartWorldPos + (Vector3)noiseOffset;
             else
                 rectTransform.anchoredPosition = clickNoiseStartAnchoredPos + noiseOffset;
         }

@@ -275,8 +275,11 @@ public class AudioManager : Singleton<AudioManager>
             return;
         }
 
-        // Removes whatever is stored under this key, even if a different emitter registered it.
-        registeredEmitters.Remove(emitter.RegistrationKey);
+        // Only the emitter that registered under this key removes it.
+        if (registeredEmitters.TryGetValue(emitter.RegistrationKey, out ExtendedEventEmitter registered) && registered == emitter)
+        {
+            registeredEmitters.Remove(emitter.RegistrationKey);
+        }
     }
 
     public ExtendedEventEmitter GetEmitter(string key)

@@ -183,8 +183,9 @@ public class PlayerInteraction : MonoBehaviour
     {
         if (!Input.GetKeyDown(lenseUnequipKey)) return;
 
-        // Solo se puede desequipar con tecla G si el lente está equipado y NO hay otro item en la mano
-        if (isUsingLense && currentLenseItem != null && itemInHand == null)
+        // Solo se puede desequipar con tecla G si el lente está equipado y NO hay otro item en la mano,
+        // and not while the equip animation still runs.
+        if (isUsingLense && currentLenseItem != null && itemInHand == null && lenseEquipCoroutine == null)
         {
             UnequipLense();
         }
@@ -457,8 +458,9 @@ public class PlayerInteraction : MonoBehaviour
         
         OnItemDropped?.Invoke(itemTransform);
         // Rotations made with the rotate key persist on the hand, so they are cleared for the next
-        // item.
+        // item. Camera look, paused while the key turned the item, comes back with the empty hand.
         hand.localRotation = Quaternion.identity;
+        playerCamera.SetCameraEnabled(true);
 
         if (debugMode) Debug.Log($"[Raycast] Item soltado: {itemTransform.name}");
     }
@@ -564,7 +566,8 @@ public class PlayerInteraction : MonoBehaviour
 
     /// <summary>
     /// The offset keeps the collider's bounds centre on the hand instead of the pivot. Example: a
-    /// pivot 0.3 below the centre puts the pivot 0.3 below the hand.
+    /// pivot 0.3 below the centre puts the pivot 0.3 below the hand. A disabled collider has empty
+    /// bounds at the origin, so then the pivot itself goes to the hand.
     /// </summary>
     private void UpdateItemPositionAndRotation()
     {
@@ -573,7 +576,7 @@ public class PlayerInteraction : MonoBehaviour
         // Calcular offset considerando el collider
         Vector3 targetPosition = hand.position;
         var itemCollider = itemInHand.GetComponent<Collider>();
-        if (itemCollider != null)
+        if (itemCollider != null && itemCollider.enabled)
         {
             Vector3 itemBoundsCenter = itemCollider.bounds.center;
             Vector3 offset = itemBoundsCenter - itemInHand.position;
@@ -602,7 +605,7 @@ public class PlayerInteraction : MonoBehaviour
         if (Input.GetKey(rotateKey))
         {
             // Camera look is paused while rotating, so the same mouse axes only turn the item. It
-            // is re-enabled every frame the key is up, even with nothing held.
+            // is re-enabled every frame the key is up while an item is held, and on a drop.
             playerCamera.SetCameraEnabled(false);
             
             float mouseX = Input.GetAxis("Mouse X");

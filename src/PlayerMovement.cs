@@ -78,6 +78,11 @@ public class PlayerMovement : MonoBehaviour
         {
             EventBus<GameStateChangedEvent>.Deregister(gameStateChangedBinding);
         }
+
+        // Unity keeps a disabled component's coroutines running, so the steps stop here; forgetting
+        // the state lets them start again when the component is enabled while moving.
+        StopFootstepAudio();
+        previousMovementState = MovementState.Idle;
     }
     
     private void OnGameStateChanged(GameStateChangedEvent @event)

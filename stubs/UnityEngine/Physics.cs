@@ -21,7 +21,8 @@ namespace UnityEngine
         /// <summary>The box in local space, before the transform.</summary>
         internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.one);
 
-        public Bounds bounds => PhysicsWorld.WorldBox(transform, LocalBox);
+        /// <summary>As in Unity, empty at the origin while the collider is disabled or its object inactive.</summary>
+        public Bounds bounds => Live ? PhysicsWorld.WorldBox(transform, LocalBox) : default;
 
         internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
     }

@@ -138,6 +138,7 @@ namespace UnityEngine
             try
             {
                 Time.Advance(dt);
+                SceneManager.RunNextFrameLoads();
                 CallStarts();
                 Time.inFixedTimeStep = true;
                 while (Time.fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)

@@ -187,6 +187,11 @@ namespace Game.Tests
             Assert.False(canvas.enabled);
             Assert.Equal(0f, group.alpha);
             Assert.Equal("100%", percent.text);
+            loader.LoadScene("Missing");
+            Host.Wait(3f);
+            Assert.True(canvas.enabled);
+            Assert.Equal("Error al cargar: AsyncOperation is null", status.text);
+            Assert.False(loader.IsLoading);
         }
 
         [Fact]
@@ -312,7 +317,10 @@ namespace Game.Tests
             Assert.Equal(0f, look.CurrentYaw, 0.01f);
             Assert.InRange(Quaternion.Angle(hand.localRotation, Quaternion.identity), 45f, 55f);
             Assert.True(Quaternion.Angle(key.transform.rotation, hand.rotation) < 1f);
+            Host.PressKey(KeyCode.Mouse1);
+            Host.Step();
             Host.TapKey(KeyCode.E);
+            Host.ReleaseKey(KeyCode.Mouse1);
             Assert.False(interaction.IsCarryingItem);
             Assert.Null(text.text);
             Assert.True(Vector3.Distance(new Vector3(0f, 1.6f, 1f), key.transform.position) < 0.001f);
@@ -321,6 +329,7 @@ namespace Game.Tests
             Assert.Equal(2f, key.GetComponent<Rigidbody>().linearVelocity.z, 0.001f);
             Assert.True(Quaternion.Angle(hand.localRotation, Quaternion.identity) < 0.01f);
             Host.Wait(2f);
+            Assert.True(look.IsCameraEnabled);
             Assert.Equal(Vector3.zero, key.GetComponent<Rigidbody>().linearVelocity);
             Assert.InRange(Vector3.Distance(cam.transform.position, key.transform.position), 1f, Host.Get<float>(interaction, "rayDistance"));
         }
@@ -349,6 +358,13 @@ namespace Game.Tests
             Host.TapKey(KeyCode.Escape);
             Assert.Equal(state, gm.gameState);
             Assert.Equal(menu, Cursor.visible);
+            int changes = 0;
+            var changed = new EventBinding<GameStateChangedEvent>(_ => changes++);
+            EventBus<GameStateChangedEvent>.Register(changed);
+            UnityEngine.Object.Destroy(gm);
+            Go(menu ? "Gameplay" : "MainMenu");
+            EventBus<GameStateChangedEvent>.Deregister(changed);
+            Assert.Equal(0, changes);
         }
 
         [Theory]
@@ -386,6 +402,11 @@ namespace Game.Tests
             Assert.Equal(2, SceneManager.sceneCount);
             Assert.Equal(1f, progress.Last());
             Assert.True(async ? progress.Count > 2 : progress.Count == 2);
+            Scene first = SceneManager.GetActiveScene();
+            Go("Gameplay");
+            Assert.NotEqual(first, SceneManager.GetActiveScene());
+            Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+            Assert.Equal(2, SceneManager.sceneCount);
         }
 
         [Fact]
@@ -435,10 +456,16 @@ namespace Game.Tests
             Host.Wait(1.1f);
             Assert.Equal(state, movement.CurrentMovementState);
             Assert.Equal(steps, RuntimeManager.StartedEvents.Count(e => e == Step));
+            movement.enabled = false;
+            Host.Wait(1f);
+            Assert.Equal(steps, RuntimeManager.StartedEvents.Count(e => e == Step));
+            movement.enabled = true;
+            Host.Wait(1.1f);
+            Assert.Equal(2 * steps, RuntimeManager.StartedEvents.Count(e => e == Step));
             Host.TapKey(KeyCode.Escape);
             Host.Wait(1f);
             Assert.Equal(height > 1f ? state : State.Idle, movement.CurrentMovementState);
-            Assert.Equal(steps, RuntimeManager.StartedEvents.Count(e => e == Step));
+            Assert.Equal(2 * steps, RuntimeManager.StartedEvents.Count(e => e == Step));
         }
 
         [Theory]
@@ -496,6 +523,7 @@ namespace Game.Tests
             Host.Wait(0.5f);
             Assert.False(interaction.IsLenseEquipped);
             TurnHeldItem();
+            Host.TapKey(KeyCode.G);
             Host.Wait(1.2f);
             Assert.True(interaction.IsLenseEquipped);
             Assert.Equal(0, blocked);

@@ -290,6 +290,40 @@ namespace Game.Tests
             Host.Click(go);
             Host.Step(60);
             Assert.InRange(go.transform.localScale.x, 1f, 1.01f);
+
+            // A dial turned to -10 degrees on hover, waiting for each turn to end, shaking on click
+            // without shrinking; a panel without its own Image that colours its child.
+            GameObject dial = null, panel = null;
+            Image child = null;
+            Host.Build(() =>
+            {
+                dial = new GameObject("Dial");
+                var turn = dial.AddComponent<AnimationButton>();
+                Host.Set(turn, "rotationAnimation", true);
+                Host.Set(turn, "targetRotation", new Vector3(0f, 0f, -10f));
+                Host.Set(turn, "waitEndAnimation", true);
+                Host.Set(turn, "unScaleOnClick", false);
+                Host.Set(turn, "enableClickNoise", true);
+                panel = new GameObject("Panel");
+                child = new GameObject("Icon").AddComponent<Image>();
+                child.transform.SetParent(panel.transform, false);
+                var tint = panel.AddComponent<AnimationButton>();
+                Host.Set(tint, "colorAnimation", true);
+                Host.Set(tint, "affectChildrenImages", true);
+            });
+            Host.PointerEnter(dial);
+            Host.PointerEnter(panel);
+            Host.Step(120);
+            Assert.True(Quaternion.Angle(dial.transform.localRotation, Quaternion.Euler(0f, 0f, -10f)) < 0.5f);
+            Assert.True(child.color == Color.yellow);
+            Host.Click(dial);
+            Host.Step(5);
+            Assert.True(Quaternion.Angle(dial.transform.localRotation, Quaternion.Euler(0f, 0f, -10f)) > 0.5f);
+            Host.PointerExit(dial);
+            Host.PointerExit(panel);
+            Host.Step(120);
+            Assert.True(Quaternion.Angle(dial.transform.localRotation, Quaternion.identity) < 0.5f);
+            Assert.True(child.color == Color.white);
         }
 
         // J27

@@ -57,6 +57,14 @@ namespace TorriVel.Management
             Debug.Log($"[GameManager] Iniciado - Escena: {currentScene.name}, Estado: {gameState}");
         }
         
+        /// <summary>
+        /// The scene event is static, so a destroyed manager must leave it.
+        /// </summary>
+        private void OnDestroy()
+        {
+            SceneManager.sceneLoaded -= HandleSceneLoaded;
+        }
+
         private void HandleSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             currentScene = scene;

@@ -174,6 +174,8 @@ namespace TorriVel.Management
             // Realtime clocks are used throughout, so the delays and the minimum display time
             // still elapse while timeScale is 0.
             _loadStartTime = Time.realtimeSinceStartup;
+            // A load that fails leaves the tracked scene as it was.
+            Scene previousScene = _currentGameScene;
 
             // Emitir evento: carga iniciada
             EventBus<SceneLoadStartedEvent>.Raise(new SceneLoadStartedEvent(sceneName, useAsyncLoading));
@@ -195,7 +197,14 @@ namespace TorriVel.Management
             }
             else
             {
-                LoadSceneSync(sceneName);
+                yield return LoadSceneSync(sceneName);
+            }
+
+            // A failed load has raised its failure event; the loading screen stays to show it.
+            if (_currentGameScene == previousScene)
+            {
+                _loadCoroutine = null;
+                yield break;
             }
 
             // Calcular tiempo transcurrido
@@ -263,8 +272,9 @@ namespace TorriVel.Management
                 yield return null; // Esperar al siguiente frame
             }
 
-            // Una vez que la escena está cargada, establecerla como activa
-            Scene newScene = SceneManager.GetSceneByName(sceneName);
+            // Una vez que la escena está cargada, establecerla como activa. The newest scene is the
+            // last one, so reloading the current scene finds the new copy, not the old one.
+            Scene newScene = SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
             if (newScene.isLoaded)
             {
                 // The new scene is made active before the old one is unloaded, so Unity does not
@@ -282,6 +292,8 @@ namespace TorriVel.Management
             else
             {
                 Debug.LogError($"[LoadSceneManager] La escena {sceneName} no se cargó correctamente");
+                EventBus<SceneLoadCompletedEvent>.Raise(
+                    new SceneLoadCompletedEvent(sceneName, success: false, "Scene not loaded"));
             }
 
             // Emitir progreso completo al final
@@ -325,35 +337,44 @@ namespace TorriVel.Management
         }
 
         /// <summary>
-        /// Loads a scene synchronously (blocking).
+        /// Loads a scene synchronously (blocking). Unity finishes the load on the next frame, so the
+        /// scene is checked one frame later.
         /// </summary>
-        private void LoadSceneSync(string sceneName)
+        private IEnumerator LoadSceneSync(string sceneName)
         {
             try
             {
                 // Cargar en modo Additive para mantener Core
                 SceneManager.LoadScene(sceneName, LoadSceneMode.Additive);
-
-                Scene newScene = SceneManager.GetSceneByName(sceneName);
-                if (newScene.isLoaded)
-                {
-                    SceneManager.SetActiveScene(newScene);
-                    Debug.Log($"[LoadSceneManager] Nueva escena activa: {sceneName}");
-
-                    // Descargar escena anterior de forma síncrona
-                    UnloadPreviousSceneSync();
-
-                    _currentGameScene = newScene;
-                }
-
-                EventBus<SceneLoadProgressEvent>.Raise(new SceneLoadProgressEvent(sceneName, 1f));
             }
             catch (System.Exception ex)
             {
                 Debug.LogError($"[LoadSceneManager] Error loading scene {sceneName}: {ex.Message}", this);
                 EventBus<SceneLoadCompletedEvent>.Raise(
                     new SceneLoadCompletedEvent(sceneName, success: false, ex.Message));
+                yield break;
             }
+
+            yield return null;
+
+            Scene newScene = SceneManager.GetSceneAt(SceneManager.sceneCount - 1);
+            if (newScene.isLoaded && newScene.name == sceneName)
+            {
+                SceneManager.SetActiveScene(newScene);
+                Debug.Log($"[LoadSceneManager] Nueva escena activa: {sceneName}");
+
+                // Descargar escena anterior de forma síncrona
+                UnloadPreviousSceneSync();
+
+                _currentGameScene = newScene;
+            }
+            else
+            {
+                EventBus<SceneLoadCompletedEvent>.Raise(
+                    new SceneLoadCompletedEvent(sceneName, success: false, "Scene not loaded"));
+            }
+
+            EventBus<SceneLoadProgressEvent>.Raise(new SceneLoadProgressEvent(sceneName, 1f));
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement (engine stand-in; no Unity here). A scene is what the
-// builder that the host registered under its name creates; async loads and unloads finish over frames.
+// builder that the host registered under its name creates; async loads and unloads finish over frames,
+// and a LoadScene call made during a frame loads at the start of the next one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,6 +57,7 @@ namespace UnityEngine.SceneManagement
         internal static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
         internal static readonly List<string> BuildOrder = new List<string>();
         private static readonly List<(AsyncOperation op, Action finish)> queue = new List<(AsyncOperation, Action)>();
+        private static readonly List<Action> nextFrameLoads = new List<Action>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
@@ -71,6 +73,7 @@ namespace UnityEngine.SceneManagement
             sceneUnloaded = null;
             activeSceneChanged = null;
             queue.Clear();
+            nextFrameLoads.Clear();
         }
 
         public static Scene GetActiveScene() => new Scene(W.ActiveScene);
@@ -95,7 +98,18 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             if (!Known(sceneName)) return;
-            Load(sceneName, mode);
+            // As in Unity, a load asked for during a frame happens in the next one; the host's own
+            // call between frames loads at once.
+            if (W.InFrame) nextFrameLoads.Add(() => Load(sceneName, mode));
+            else Load(sceneName, mode);
+        }
+
+        /// <summary>Runs the LoadScene calls of the previous frame, before this frame's Start and Update.</summary>
+        internal static void RunNextFrameLoads()
+        {
+            List<Action> loads = nextFrameLoads.ToList();
+            nextFrameLoads.Clear();
+            foreach (Action load in loads) load();
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);

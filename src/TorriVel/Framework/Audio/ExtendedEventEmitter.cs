@@ -237,8 +237,8 @@ namespace TorriVel.Framework.Audio
         /// </summary>
         public void Mute()
         {
-            // Calling Mute twice stores 0 as the saved volume, so Unmute then stays silent.
-            savedVolume = instanceVolume;
+            // A second Mute keeps the volume saved by the first, so Unmute restores it.
+            if (instanceVolume > 0f) savedVolume = instanceVolume;
             SetVolumeImmediate(0f);
         }
         
