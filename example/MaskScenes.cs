@@ -143,7 +143,7 @@ namespace Example
             var playerMask = Kit.Add<PlayerMask>(maskObject, ("Mask", maskObject.AddComponent<SpriteRenderer>()), ("Masks", masks));
             var light = Kit.Obj("Light", player.transform).AddComponent<Light2D>();
             light.enabled = false;
-            var topDown = Kit.Add<TopDownPlayer>(player, ("MoveSpeed", 200f), ("obstacleLayer", 1 << ObstacleLayer), ("PlayerData", playerData),
+            var topDown = Kit.Add<TopDownPlayer>(player, ("MoveSpeed", 4f), ("obstacleLayer", 1 << ObstacleLayer), ("PlayerData", playerData),
                 ("spriteRenderer", body.GetComponent<SpriteRenderer>()), ("Hitbox", hitbox), ("HitboxPivot", pivot.transform), ("Light", light), ("PlayerMask", playerMask));
             var input = Kit.Add<TopDownPlayerInput>(player);
             runner.onDialogueStart.AddListener(() => input.SetInputEnabled(false));

@@ -149,9 +149,8 @@ public class TopDownPlayer : MonoBehaviour
         //--- Movimiento (solo si NO estamos saltando) ---
         if (!isJumping)
         {
-            // Scaled by the fixed step because FixedUpdate applies it as a velocity; at 5 speed
-            // and 0.02 s this gives 0.1 units per second.
-            speed = MoveSpeed * Time.fixedDeltaTime * direction.normalized;
+            // FixedUpdate applies it as a velocity, so MoveSpeed is in units per second.
+            speed = MoveSpeed * direction.normalized;
         }
 
         //--- Control del flipX ---

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening; no Unity here): DOFade on an AudioSource's volume and OnComplete,
+// Stand-in for DOTween (DG.Tweening; no Unity here): DOFade on an AudioSource's volume, OnComplete and DOKill,
 // run by the shared tween runner with DOTween's default OutQuad ease on scaled time.
 using UnityEngine;
 using PrimeTween;
@@ -34,6 +34,9 @@ namespace DG.Tweening
             TweenRunner.Add(core);
             return new Tweener { Core = core };
         }
+
+        /// <summary>Kills the target's running tweens without completing them; returns how many.</summary>
+        public static int DOKill(this Component target) => TweenRunner.Kill(target);
     }
 
     public static class TweenSettingsExtensions

@@ -108,6 +108,21 @@ namespace PrimeTween
             tweens.Add(tween);
         }
 
+        /// <summary>Stops the live tweens on the target, without calling their completion.</summary>
+        internal static int Kill(Object target)
+        {
+            int killed = 0;
+            foreach (TweenCore tween in tweens)
+            {
+                if (tween.Alive && tween.HasTarget && tween.Target == target)
+                {
+                    tween.Alive = false;
+                    killed++;
+                }
+            }
+            return killed;
+        }
+
         private void Update()
         {
             foreach (TweenCore tween in tweens.ToArray())

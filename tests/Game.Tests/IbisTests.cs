@@ -87,7 +87,9 @@ namespace Game.Tests
             proxy.FadeOutMusic();
             Host.Wait(0.3f);
             Assert.Equal(0f, b.volume);
-            Assert.True(b.isPlaying);
+            Assert.False(b.isPlaying);
+            proxy.PlayMusic("Cueva");
+            Assert.True(a.isPlaying);
             proxy.PlaySFX("click");
             Assert.Equal("click", OneShots(audio.AudioPlayers.NoPitchSFXPlayer).Single().clip.name);
         }
@@ -127,6 +129,18 @@ namespace Game.Tests
             audio.StopMusic();
             Host.Wait(1.1f);
             Assert.Equal(0f, a.volume);
+
+            // Back to a track still fading out on the idle player: it restarts there at the time asked.
+            audio.PlayMusic("Cueva");
+            Host.Wait(1.1f);
+            audio.PlayMusic("Inicio");
+            Host.Wait(0.5f);
+            audio.PlayMusicAtTime("Cueva", 20f);
+            Assert.Same(pb, audio.AudioPlayers.ActiveMusicPlayer);
+            Assert.Equal(20f, b.time, 1);
+            Host.Wait(1.1f);
+            Assert.True(b.isPlaying);
+            Assert.Equal(1f, b.volume, 3);
         }
 
         [Theory]

@@ -112,8 +112,7 @@ namespace Game.Tests
             var sprite = Host.Get<SpriteRenderer>(player, "spriteRenderer");
             Send("Move", new Vector2(1f, 0f));
             Host.Wait(1f);
-            // 5 speed × the 0.02 s fixed step gives a velocity of 0.1 units per second.
-            Assert.Equal(0.1f, body.transform.position.x, 2);
+            Assert.Equal(5f, body.transform.position.x, 1);
             Assert.True(sprite.flipX);
             Assert.Equal(1f, Anim.GetFloat("MoveX"));
             Assert.Equal(270f, player.HitboxPivot.eulerAngles.z, 2);
@@ -126,8 +125,8 @@ namespace Game.Tests
             Send("Move", new Vector2(-1f, 0f));
             Host.Wait(1f);
             Assert.True(sprite.flipX);
-            Assert.Equal(0.1f, body.transform.position.y, 2);
-            Assert.Equal(0.1f, body.transform.position.x, 2);
+            Assert.Equal(5f, body.transform.position.y, 1);
+            Assert.Equal(5f, body.transform.position.x, 1);
         }
 
         // J6
@@ -283,7 +282,7 @@ namespace Game.Tests
                 exit.Tag = "Player";
                 exit.OnTriggerEnterEvent.AddListener(() => left = true);
             }, Mask(MaskType.JumpMask));
-            player.MoveSpeed = 200f;
+            player.MoveSpeed = 4f;
             Send("Move", new Vector2(0f, 1f));
             Host.Wait(1.5f);
             Send("Move", Vector2.zero);

@@ -205,8 +205,8 @@ namespace Ibis.Audio
             {
                 if (ActiveMusicPlayer != null)
                 {
-                    // Only the volume is tweened to 0; the source keeps playing silently.
-                    ActiveMusicPlayer.GetAudioSource.DOFade(0, time);
+                    // The volume is tweened to 0, then the source stops.
+                    ActiveMusicPlayer.GetAudioSource.DOFade(0, time).OnComplete(ActiveMusicPlayer.GetAudioSource.Stop);
                 }
             }
 
@@ -220,7 +220,8 @@ namespace Ibis.Audio
             // will automatically fade out an existing clip and a fade in a new one
             public void PlayMusic(MusicClipData music)
             {
-                // Matches only by AudioClip and only on a player that is actually playing.
+                // Matches only by AudioClip and only on the active player, if it is actually playing;
+                // a track still fading out on the other player is started again.
                 if (IsTrackPlaying(music))
                 {
                     Debug.Log("track already playing");
@@ -245,8 +246,7 @@ namespace Ibis.Audio
             private bool IsTrackPlaying(MusicClipData musicClip)
             {
                 bool isPlaying = false;
-                if (MusicPlayerA.IsPlaying && MusicPlayerA.CurrentTrack == musicClip.AudioClip
-                    || MusicPlayerB.IsPlaying && MusicPlayerB.CurrentTrack == musicClip.AudioClip)
+                if (ActiveMusicPlayer != null && ActiveMusicPlayer.IsPlaying && ActiveMusicPlayer.CurrentTrack == musicClip.AudioClip)
                 {
                     isPlaying = true;
                 }
@@ -257,8 +257,8 @@ namespace Ibis.Audio
             public void PlayMusicAtTime(MusicClipData music, float playbackStartTime)
             {
                 PlayMusic(music);
-                // This assumes playing the track sets ActiveMusicPlayer; if the track is already
-                // playing, the active player is sought to that time.
+                // Playing the track makes its player active; if the active player already plays
+                // it, that player is sought to that time.
                 ActiveMusicPlayer.SetTime(playbackStartTime);
             }
 

@@ -34,6 +34,8 @@ namespace Ibis.Audio
 
         protected override void PlayClip()
         {
+            // A fade-out still running on the source would stop the new clip when it completes.
+            audioSource.DOKill();
             if (clipData.FadeInTime > 0)
             {
                 // Starting from zero lets the fade ramp up from silence; without it DOFade would
