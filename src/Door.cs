@@ -10,6 +10,13 @@ public class Door : LockedInteractable
 {
 	public string SuccessDialogueNode;
 	public string FailureDialogueNode;
+	private Vector3 closedPosition;
+
+	private void Start()
+	{
+		closedPosition = transform.localPosition;
+	}
+
 	public override void Action()
 	{
 		InventoryManager inventoryManager;
@@ -19,13 +26,14 @@ public class Door : LockedInteractable
 			if(!wasActivated)
 			{
 				DialogueManager.Instance.StartDialogue(SuccessDialogueNode);
-				// Slides two units along the door's up axis over two seconds; closing reverses it.
-				Tween.LocalPosition(transform, transform.localPosition - transform.up * 2, 2);
+				// Slides to two units along the door's up axis from where it started, over two seconds;
+				// closing slides back there, so a use mid-slide does not shift where it ends up.
+				Tween.LocalPosition(transform, closedPosition - transform.up * 2, 2);
 				wasActivated = true;
 			}
 			else
 			{
-				Tween.LocalPosition(transform, transform.localPosition + transform.up * 2, 2);
+				Tween.LocalPosition(transform, closedPosition, 2);
 				wasActivated = false;			
 			}
 		}

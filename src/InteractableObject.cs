@@ -27,6 +27,7 @@ public abstract class InteractableObject : MonoBehaviour
 				{
 					wasActivated = false;
 					counter = cooldown;
+					OnCooldownEnd();
 				}
 			}
 		}

@@ -6,18 +6,25 @@ using UnityEngine;
 /// </summary>
 public class MovingBlock : InteractableObject
 {
+    private Vector3 startPosition;
+
+    private void Start()
+    {
+        startPosition = transform.position;
+    }
+
     public override void Action()
     {
         if(!wasActivated)
         {
-            // The offset is from the current position, so using it mid-tween shifts where it ends
-            // up.
-            Tween.Position(transform, transform.position + new Vector3(2, 0, 0), 3);
+            // The offset is from the start position, so using it mid-tween does not shift where it
+            // ends up.
+            Tween.Position(transform, startPosition + new Vector3(2, 0, 0), 3);
             wasActivated = true;
         }
         else
         {
-            Tween.Position(transform, transform.position - new Vector3(2, 0, 0), 3);
+            Tween.Position(transform, startPosition, 3);
             wasActivated = false;
         }
     }

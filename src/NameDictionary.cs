@@ -3,8 +3,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Objects holds components taken from a parent, while lookups read a separate dictionary that this
-/// class never fills.
+/// Objects holds components taken from a parent; lookups find them by their type's name.
 /// </summary>
 public class NameDictionary<T>
 {
@@ -13,8 +12,11 @@ public class NameDictionary<T>
 
     public void PopulateFrom(GameObject parent)
     {
-        // Replaces the list with the parent's components of type T; the dictionary is not touched.
+        // Replaces the list with the parent's components of type T, and the dictionary with them by
+        // type name; the first of a type is kept.
         Objects = parent.GetComponents<T>().ToList();
+        objectDictionary = new();
+        Objects.ForEach(o => objectDictionary.TryAdd(o.GetType().Name, o));
     }
 
     public bool TryGetValue(string key, out T value)

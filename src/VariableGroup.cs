@@ -64,10 +64,10 @@ public class VariableGroup : ScriptableObject
             switch (Type)
             {
                 case VariableType.None: return false;
-                // A null value throws NullReferenceException in GetType.
-                case VariableType.String: return value.GetType() == typeof(string);
-                case VariableType.Float: return value.GetType() == typeof(float);
-                case VariableType.Bool: return value.GetType() == typeof(bool);
+                // A null value is a null string.
+                case VariableType.String: return value == null || value.GetType() == typeof(string);
+                case VariableType.Float: return value?.GetType() == typeof(float);
+                case VariableType.Bool: return value?.GetType() == typeof(bool);
             }
             return false;
         }
@@ -152,8 +152,8 @@ public class VariableGroup : ScriptableObject
 
     public static VariableType TypeToVariableType(object value)
     {
-        // Exact type match only, so subclasses and other numeric types map to None.
-        if (value.GetType() == typeof(string)) return VariableType.String;
+        // Exact type match only, so subclasses and other numeric types map to None; null is a string.
+        if (value == null || value.GetType() == typeof(string)) return VariableType.String;
         if (value.GetType() == typeof(float)) return VariableType.Float;
         if (value.GetType() == typeof(bool)) return VariableType.Bool;
         return VariableType.None;

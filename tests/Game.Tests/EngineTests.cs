@@ -7,8 +7,9 @@ namespace Game.Tests
     {
         private sealed class Door : InteractableObject
         {
-            public int Uses;
+            public int Uses, CooldownEnds;
             public override void Action() => Uses++;
+            public override void OnCooldownEnd() => CooldownEnds++;
         }
 
         [Fact]
@@ -24,8 +25,10 @@ namespace Game.Tests
             door.wasActivated = true;
             Host.Wait(0.4f);
             Assert.True(door.wasActivated);
+            Assert.Equal(0, door.CooldownEnds);
             Host.Wait(0.2f);
             Assert.False(door.wasActivated);
+            Assert.Equal(1, door.CooldownEnds);
         }
 
         [Fact]

@@ -313,10 +313,10 @@ namespace Game.Tests
 
             manager.SetTableEntry(new LocalizationStringRef { type = type, variableName = name, localizedString = new LocalizedString("Characters", "owl") });
             Assert.Equal("Owl", manager.GetLocalizedVariable(type, name));
-            manager.SetVariable(type, name, new LocalizedString("UI", "wolf"));
-            Assert.Equal("Wolf", manager.GetLocalizedVariable(type, name));
-            manager.SetTableEntry(type, name, "owl");
-            Assert.Equal("Owl", manager.GetLocalizedVariable(type, name));
+            manager.SetVariable(type, name, new LocalizedString("UI", "play"));
+            Assert.Equal("Play", manager.GetLocalizedVariable(type, name));
+            manager.SetTableEntry(type, name, "quit");
+            Assert.Equal("Quit", manager.GetLocalizedVariable(type, name));
             foreach (var other in Names.Where(p => p.Key != type))
                 Assert.Equal(before[other.Key], manager.GetLocalizedVariable(other.Key, other.Value));
         }
@@ -446,6 +446,11 @@ namespace Game.Tests
             panel.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
             panel.ResetToOrigin();
             Assert.Equal(new Vector2(10f, 20f), panel.GetComponent<RectTransform>().anchoredPosition);
+
+            var names = new NameDictionary<MonoBehaviour>();
+            names.PopulateFrom(events);
+            Assert.True(names.TryGetValue("KeyEvent", out MonoBehaviour found) && names.HasKey("Logger"));
+            Assert.IsType<KeyEvent>(found);
         }
 
         [Fact]
@@ -483,6 +488,8 @@ namespace Game.Tests
         [InlineData("name", true, false, "Ibis")]
         [InlineData("met", false, true, false)]
         [InlineData("count", 3, true, null)]
+        [InlineData("name", null, true, null)]
+        [InlineData("speed", null, false, 2f)]
         public void VariableGroupKeepsEachVariablesTypeAndSortsThemByType(string key, object value, bool accepted, object stored)
         {
             var group = ScriptableObject.CreateInstance<VariableGroup>();

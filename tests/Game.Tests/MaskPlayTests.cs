@@ -376,6 +376,14 @@ namespace Game.Tests
             Host.Wait(2.1f);
             Assert.Equal(new[] { node }, nodes);
             Assert.Equal(y, door.transform.position.y, 3);
+            Send("Move", new Vector2(0f, -1f));
+            Send("Move", Vector2.zero);
+            Host.Step();
+            Send("Interact");
+            Host.Step(5);
+            Send("Interact");
+            Host.Wait(2.1f);
+            Assert.Equal(y, door.transform.position.y, 3);
         }
 
         [Fact]
@@ -393,6 +401,11 @@ namespace Game.Tests
             Send("Interact");
             Host.Wait(3.1f);
             Assert.Equal(7f, block.transform.position.x, 3);
+            Send("Interact");
+            Host.Wait(3.1f);
+            Assert.Equal(5f, block.transform.position.x, 3);
+            Send("Interact");
+            Host.Wait(1.5f);
             Send("Interact");
             Host.Wait(3.1f);
             Assert.Equal(5f, block.transform.position.x, 3);

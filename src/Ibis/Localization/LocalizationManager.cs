@@ -166,6 +166,7 @@ namespace Ibis.Localization
         /// <param name="value">the localized string to be assigned</param>
         public void SetVariable(VariableType type, string name, LocalizedString value)
         {
+            (GetVariableGroup(type)[name] as LocalizedString).TableReference = value.TableReference;
             (GetVariableGroup(type)[name] as LocalizedString).TableEntryReference = value.TableEntryReference;
         }
         /// <summary>
