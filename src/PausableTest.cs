@@ -8,8 +8,12 @@ public class PausableTest : MonoBehaviour, IPausable
     private void Awake()
     {
         rigidbody = GetComponent<Rigidbody>();
-        // Subscribes in Awake but unsubscribes in OnDisable, so re-enabling does not subscribe
-        // again.
+        // Subscribes again in OnEnable after each OnDisable; Suscribe ignores duplicates.
+        PauseManager.Suscribe(this);
+    }
+
+    private void OnEnable()
+    {
         PauseManager.Suscribe(this);
     }
 

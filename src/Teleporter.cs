@@ -13,9 +13,10 @@ public class Teleporter : InteractableObject
         if (player)
         {
             // The player first slides to this teleporter over one second, then jumps to the exit.
-            Tween.Position(player.transform, transform.position, 1).OnComplete(delegate
+            Transform playerTransform = player.transform;
+            Tween.Position(playerTransform, transform.position, 1).OnComplete(delegate
             {
-                player.transform.position = exit.transform.position;
+                playerTransform.position = exit.transform.position;
             });
         }
     }
@@ -28,11 +29,11 @@ public class Teleporter : InteractableObject
         }
     }
     /// <summary>
-    /// Any collider leaving clears the player, not only the player's own.
+    /// Only the player's own collider leaving clears the player.
     /// </summary>
     private void OnTriggerExit2D(Collider2D other)
     {
-        if(player)
+        if(player && other.gameObject == player.gameObject)
         {
             player = null;
         }

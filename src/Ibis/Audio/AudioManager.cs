@@ -41,11 +41,14 @@ namespace Ibis.Audio
             // Set the persistent singleton
             if (_Instance == null)
             {
-                // A second AudioManager is not destroyed; it only fails to take the singleton
-                // slot.
                 _Instance = this;
 
                 DontDestroyOnLoad(this.gameObject);
+            }
+            else
+            {
+                // A second AudioManager, with its players, is destroyed.
+                Destroy(this.gameObject);
             }
         }
 
