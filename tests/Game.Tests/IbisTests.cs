@@ -87,7 +87,9 @@ namespace Game.Tests
             proxy.FadeOutMusic();
             Host.Wait(0.3f);
             Assert.Equal(0f, b.volume);
-            Assert.True(b.isPlaying);
+            Assert.False(b.isPlaying);
+            proxy.PlayMusic("Cueva");
+            Assert.True(a.isPlaying);
             proxy.PlaySFX("click");
             Assert.Equal("click", OneShots(audio.AudioPlayers.NoPitchSFXPlayer).Single().clip.name);
         }
@@ -127,6 +129,18 @@ namespace Game.Tests
             audio.StopMusic();
             Host.Wait(1.1f);
             Assert.Equal(0f, a.volume);
+
+            // Back to a track still fading out on the idle player: it restarts there at the time asked.
+            audio.PlayMusic("Cueva");
+            Host.Wait(1.1f);
+            audio.PlayMusic("Inicio");
+            Host.Wait(0.5f);
+            audio.PlayMusicAtTime("Cueva", 20f);
+            Assert.Same(pb, audio.AudioPlayers.ActiveMusicPlayer);
+            Assert.Equal(20f, b.time, 1);
+            Host.Wait(1.1f);
+            Assert.True(b.isPlaying);
+            Assert.Equal(1f, b.volume, 3);
         }
 
         [Theory]
@@ -299,10 +313,10 @@ namespace Game.Tests
 
             manager.SetTableEntry(new LocalizationStringRef { type = type, variableName = name, localizedString = new LocalizedString("Characters", "owl") });
             Assert.Equal("Owl", manager.GetLocalizedVariable(type, name));
-            manager.SetVariable(type, name, new LocalizedString("UI", "wolf"));
-            Assert.Equal("Wolf", manager.GetLocalizedVariable(type, name));
-            manager.SetTableEntry(type, name, "owl");
-            Assert.Equal("Owl", manager.GetLocalizedVariable(type, name));
+            manager.SetVariable(type, name, new LocalizedString("UI", "play"));
+            Assert.Equal("Play", manager.GetLocalizedVariable(type, name));
+            manager.SetTableEntry(type, name, "quit");
+            Assert.Equal("Quit", manager.GetLocalizedVariable(type, name));
             foreach (var other in Names.Where(p => p.Key != type))
                 Assert.Equal(before[other.Key], manager.GetLocalizedVariable(other.Key, other.Value));
         }
@@ -432,6 +446,11 @@ namespace Game.Tests
             panel.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
             panel.ResetToOrigin();
             Assert.Equal(new Vector2(10f, 20f), panel.GetComponent<RectTransform>().anchoredPosition);
+
+            var names = new NameDictionary<MonoBehaviour>();
+            names.PopulateFrom(events);
+            Assert.True(names.TryGetValue("KeyEvent", out MonoBehaviour found) && names.HasKey("Logger"));
+            Assert.IsType<KeyEvent>(found);
         }
 
         [Fact]
@@ -469,6 +488,8 @@ namespace Game.Tests
         [InlineData("name", true, false, "Ibis")]
         [InlineData("met", false, true, false)]
         [InlineData("count", 3, true, null)]
+        [InlineData("name", null, true, null)]
+        [InlineData("speed", null, false, 2f)]
         public void VariableGroupKeepsEachVariablesTypeAndSortsThemByType(string key, object value, bool accepted, object stored)
         {
             var group = ScriptableObject.CreateInstance<VariableGroup>();
