@@ -35,8 +35,8 @@ namespace DG.Tweening
             return new Tweener { Core = core };
         }
 
-        /// <summary>Kills the target's running tweens without completing them; returns how many.</summary>
-        public static int DOKill(this Component target) => TweenRunner.Kill(target);
+        /// <summary>Kills the target's running tweens without completing them.</summary>
+        public static void DOKill(this Component target) => TweenRunner.Kill(target);
     }
 
     public static class TweenSettingsExtensions

@@ -109,18 +109,12 @@ namespace PrimeTween
         }
 
         /// <summary>Stops the live tweens on the target, without calling their completion.</summary>
-        internal static int Kill(Object target)
+        internal static void Kill(Object target)
         {
-            int killed = 0;
             foreach (TweenCore tween in tweens)
             {
-                if (tween.Alive && tween.HasTarget && tween.Target == target)
-                {
-                    tween.Alive = false;
-                    killed++;
-                }
+                if (tween.HasTarget && tween.Target == target) tween.Alive = false;
             }
-            return killed;
         }
 
         private void Update()
