@@ -349,50 +349,50 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
 
     private bool HasReachedTarget()
     {
-        bool targetScale = true;
-        bool targetPosition = true;
-        bool targetRotation = true;
-        bool targetColor = true;
+        bool scaleReached = true;
+        bool positionReached = true;
+        bool rotationReached = true;
+        bool colorReached = true;
 
         if (scaleAnimation)
         {
             // This must match the target AnimateScale uses, or the pending state change would
             // never complete.
-            Vector3 targetsc = isMouseOver ? cachedInitialScale * scaleMultiplier : cachedInitialScale;
+            Vector3 targetScale = isMouseOver ? cachedInitialScale * scaleMultiplier : cachedInitialScale;
             // The comparison runs against the state being left (current isMouseOver), not the
             // pending target, because the wait rule is about finishing the running transition.
-            targetScale = Vector3.Distance(button.transform.localScale, targetsc) < threshold;
+            scaleReached = Vector3.Distance(button.transform.localScale, targetScale) < threshold;
         }
         
         if (positionAnimation)
         {
-            Vector3 targetPos = isMouseOver ? (Vector3)this.targetPosition : 
+            Vector3 targetPos = isMouseOver ? (Vector3)targetPosition : 
                 (useWorldPosition ? initialWorldPosition : (Vector3)initialAnchoredPosition);
             
             Vector3 currentPos = useWorldPosition ? rectTransform.position : (Vector3)rectTransform.anchoredPosition;
-            targetPosition = Vector3.Distance(currentPos, targetPos) < threshold;
+            positionReached = Vector3.Distance(currentPos, targetPos) < threshold;
         }
         
         if (rotationAnimation)
         {
-            Vector3 target = isMouseOver ? this.targetRotation : initialRotation;
+            Vector3 target = isMouseOver ? targetRotation : initialRotation;
             // Euler angles read back from a transform are normalised to 0..360, so a target of -10
             // degrees reads as 350; the rotations are compared instead, as angle between them.
-            targetRotation = Quaternion.Angle(useWorldRotation ? button.transform.rotation : button.transform.localRotation, Quaternion.Euler(target)) < threshold;
+            rotationReached = Quaternion.Angle(useWorldRotation ? button.transform.rotation : button.transform.localRotation, Quaternion.Euler(target)) < threshold;
         }
         
         if (colorAnimation)
         {
-            Color target = isMouseOver ? this.targetColor : cachedInitialColor;
+            Color target = isMouseOver ? targetColor : cachedInitialColor;
 
             // This takes the largest channel difference, alpha included, so no channel can still be
             // fading. With no Image, white stands in as the current colour.
             Color difference = (buttonImage != null ? buttonImage.color : Color.white) - target;
             float d = Mathf.Max(Mathf.Abs(difference.r), Mathf.Abs(difference.g), Mathf.Abs(difference.b), Mathf.Abs(difference.a));
-            targetColor = d < threshold;
+            colorReached = d < threshold;
         }
 
-        return targetScale && targetPosition && targetRotation && targetColor;
+        return scaleReached && positionReached && rotationReached && colorReached;
     }
 
     private void HandleStartupAnimations()
@@ -458,13 +458,13 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
     {
         if (!scaleAnimation) return;
         
-        var targetsc = toTarget ?  cachedInitialScale * scaleMultiplier :  cachedInitialScale;
+        var targetScale = toTarget ?  cachedInitialScale * scaleMultiplier :  cachedInitialScale;
         float duration = useIndividualTimings ? individualScaleDuration : globalAnimationDuration;
         // The duration value is used as a per-frame lerp fraction, not seconds: each frame closes
         // that share of the remaining gap, so a smaller value gives a slower approach. With 0.1,
         // about 10% of the remaining distance is covered per frame, and the speed depends on frame
         // rate.
-        button.transform.localScale = Vector3.Lerp(button.transform.localScale, targetsc, duration);
+        button.transform.localScale = Vector3.Lerp(button.transform.localScale, targetScale, duration);
     }
 
     private void AnimatePosition(bool toTarget)
@@ -495,7 +495,7 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         
         float duration = useIndividualTimings ? individualRotationDuration : globalAnimationDuration;
         Vector3 target = toTarget
-            ? this.targetRotation
+            ? targetRotation
             : initialRotation;
         
         // The rotations are blended, not the Euler angles read back in 0..360, which would fight
@@ -614,15 +614,13 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // Scale animation
         if (startupScaleAnimation)
         {
-            float scaleTime = startupScaleDuration;
-            float scaleNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / scaleTime);
-            Vector3 targetScale = startupScaleTarget;
+            float scaleNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / startupScaleDuration);
             
-            Vector3 currentScale = Vector3.Lerp(startupAnimationStartScale, targetScale, scaleNormalizedTime);
+            Vector3 currentScale = Vector3.Lerp(startupAnimationStartScale, startupScaleTarget, scaleNormalizedTime);
             
             if (startupScaleStayAtTarget && normalizedTime >= 1f)
             {
-                button.transform.localScale = targetScale;
+                button.transform.localScale = startupScaleTarget;
             }
             else
             {
@@ -633,18 +631,16 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // Position animation
         if (startupPositionAnimation)
         {
-            float posTime = startupPositionDuration;
-            float posNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / posTime);
-            Vector2 targetPos = startupPositionTarget;
+            float posNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / startupPositionDuration);
             
             if (startupUseWorldPosition)
             {
-                Vector3 currentPos = Vector3.Lerp(startupAnimationStartWorldPos, targetPos, posNormalizedTime);
+                Vector3 currentPos = Vector3.Lerp(startupAnimationStartWorldPos, startupPositionTarget, posNormalizedTime);
                 
                 if (startupPositionStayAtTarget && normalizedTime >= 1f)
                 {
                     // The Vector2 target becomes a world position with z = 0.
-                    rectTransform.position = targetPos;
+                    rectTransform.position = startupPositionTarget;
                 }
                 else
                 {
@@ -653,11 +649,11 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
             }
             else
             {
-                Vector2 currentPos = Vector2.Lerp(startupAnimationStartAnchoredPos, targetPos, posNormalizedTime);
+                Vector2 currentPos = Vector2.Lerp(startupAnimationStartAnchoredPos, startupPositionTarget, posNormalizedTime);
                 
                 if (startupPositionStayAtTarget && normalizedTime >= 1f)
                 {
-                    rectTransform.anchoredPosition = targetPos;
+                    rectTransform.anchoredPosition = startupPositionTarget;
                 }
                 else
                 {
@@ -669,18 +665,16 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // Rotation animation
         if (startupRotationAnimation)
         {
-            float rotTime = startupRotationDuration;
-            float rotNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / rotTime);
-            Vector3 targetRot = startupRotationTarget;
+            float rotNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / startupRotationDuration);
             
-            Vector3 currentRot = Vector3.Lerp(startupAnimationStartRotation, targetRot, rotNormalizedTime);
+            Vector3 currentRot = Vector3.Lerp(startupAnimationStartRotation, startupRotationTarget, rotNormalizedTime);
             
             if (startupRotationStayAtTarget && normalizedTime >= 1f)
             {
                 if (startupUseWorldRotation)
-                    button.transform.eulerAngles = targetRot;
+                    button.transform.eulerAngles = startupRotationTarget;
                 else
-                    button.transform.localEulerAngles = targetRot;
+                    button.transform.localEulerAngles = startupRotationTarget;
             }
             else
             {
@@ -694,15 +688,13 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // Color animation
         if (startupColorAnimation && buttonImage != null)
         {
-            float colorTime = startupColorDuration;
-            float colorNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / colorTime);
-            Color targetColor = startupColorTarget;
+            float colorNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / startupColorDuration);
             
-            Color currentColor = Color.Lerp(startupAnimationStartColor, targetColor, colorNormalizedTime);
+            Color currentColor = Color.Lerp(startupAnimationStartColor, startupColorTarget, colorNormalizedTime);
             
             if (startupColorStayAtTarget && normalizedTime >= 1f)
             {
-                buttonImage.color = targetColor;
+                buttonImage.color = startupColorTarget;
             }
             else
             {
@@ -713,8 +705,7 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // Noise animation (affects both rotation and position)
         if (startupNoiseAnimation)
         {
-            float noiseTime = startupNoiseDuration;
-            float noiseNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / noiseTime);
+            float noiseNormalizedTime = Mathf.Clamp01(startupAnimationElapsedTime / startupNoiseDuration);
             
             // Use Perlin noise for smooth random variation
             float noiseProgress = startupAnimationElapsedTime * noiseFrequency;
@@ -728,11 +719,10 @@ public class AnimationButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
                     (Mathf.PerlinNoise(noiseProgress, 200) * 2f - 1f) * noiseRotationAmount.z
                 ) * (1f - noiseNormalizedTime);
                 
-                Vector3 baseRotation = startupAnimationStartRotation;
                 if (startupUseWorldRotation)
-                    button.transform.eulerAngles = baseRotation + noiseOffset;
+                    button.transform.eulerAngles = startupAnimationStartRotation + noiseOffset;
                 else
-                    button.transform.localEulerAngles = baseRotation + noiseOffset;
+                    button.transform.localEulerAngles = startupAnimationStartRotation + noiseOffset;
             }
             
             // Apply position noise
