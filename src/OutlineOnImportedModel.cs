@@ -43,30 +43,30 @@ public class OutlineOnImportedModel : MonoBehaviour
 
         Debug.Log($"[OutlineOnImportedModel] Aplicando outlines a {name}. Material: {outlineMaterial.name}");
 
-        var renderers = GetComponentsInChildren<MeshFilter>(includeInactive);
-        Debug.Log($"[{nameof(OutlineOnImportedModel)}] Encontrados {renderers.Length} MeshFilters en {name}");
+        var filters = GetComponentsInChildren<MeshFilter>(includeInactive);
+        Debug.Log($"[{nameof(OutlineOnImportedModel)}] Encontrados {filters.Length} MeshFilters en {name}");
 
-        foreach (var r in renderers)
+        foreach (var filter in filters)
         {
             // Filters without a mesh have nothing to outline.
-            if (!r || !r.sharedMesh) continue;
+            if (!filter || !filter.sharedMesh) continue;
 
             // Evita procesarse a sí mismo si OnEnable se dispara varias veces
-            if (r.gameObject.name == hullChildName) continue;
+            if (filter.gameObject.name == hullChildName) continue;
 
             // Asegura que sea un objetivo “válido” (con renderer)
-            var mr = r.GetComponent<MeshRenderer>();
+            var mr = filter.GetComponent<MeshRenderer>();
             if (!mr) continue;
 
-            Debug.Log($"[OutlineOnImportedModel] Procesando {r.name}");
+            Debug.Log($"[OutlineOnImportedModel] Procesando {filter.name}");
 
             // An existing component is reused, so running this again reconfigures it instead of
             // adding another.
-            var comp = r.GetComponent<InvertedHullOutlineLowPoly>();
+            var comp = filter.GetComponent<InvertedHullOutlineLowPoly>();
             if (!comp)
             {
-                comp = r.gameObject.AddComponent<InvertedHullOutlineLowPoly>();
-                Debug.Log($"[OutlineOnImportedModel] Componente InvertedHullOutlineLowPoly añadido a {r.name}");
+                comp = filter.gameObject.AddComponent<InvertedHullOutlineLowPoly>();
+                Debug.Log($"[OutlineOnImportedModel] Componente InvertedHullOutlineLowPoly añadido a {filter.name}");
             }
 
             // Config
@@ -82,7 +82,7 @@ public class OutlineOnImportedModel : MonoBehaviour
 
             // Construir hull ahora
             comp.RefreshOutline();
-            Debug.Log($"[OutlineOnImportedModel] Outline configurado para {r.name}");
+            Debug.Log($"[OutlineOnImportedModel] Outline configurado para {filter.name}");
         }
         
         Debug.Log($"[OutlineOnImportedModel] Finalizado ApplyToChildren en {name}");
