@@ -470,10 +470,10 @@ public class PlayerInteraction : MonoBehaviour
         // If a wall lies between the camera and the hand, the item would be placed inside or
         // behind it. The hit point is pulled back 0.2 units toward the camera instead.
         Vector3 directionAlongRay = (hand.position - cam.transform.position).normalized;
-        float distanceFromCameraToHandle = Vector3.Distance(cam.transform.position, hand.position);
+        float distanceFromCameraToHand = Vector3.Distance(cam.transform.position, hand.position);
 
         if (Physics.Raycast(cam.transform.position, directionAlongRay, 
-                           out RaycastHit hitAlongRay, distanceFromCameraToHandle))
+                           out RaycastHit hitAlongRay, distanceFromCameraToHand))
         {
             return hitAlongRay.point - (directionAlongRay * 0.2f);
         }
