@@ -42,7 +42,7 @@ public class SoundButton : MonoBehaviour, IPointerEnterHandler
 
         // Null passes no position or attachment for the one-shot; the click sound is resolved
         // through the shared AudioManager instance at the moment of playing.
-        UnityUtils.Singleton<AudioManager>.Instance.PlayOneShot(onClickSfx, null);
+        AudioManager.Instance.PlayOneShot(onClickSfx, null);
     }
 
     /// <summary>
@@ -52,7 +52,7 @@ public class SoundButton : MonoBehaviour, IPointerEnterHandler
     {
         if (onHoverSfx.IsNull) return;
 
-        UnityUtils.Singleton<AudioManager>.Instance.PlayOneShot(onHoverSfx, null);
+        AudioManager.Instance.PlayOneShot(onHoverSfx, null);
     }
 
     /// <summary>
