@@ -20,7 +20,7 @@ public class TopDownPlayer : MonoBehaviour
     /// horizontal input.
     /// </summary>
     private float lastMoveX = -1f;
-    private Vector2 speed = new Vector2();
+    private Vector2 velocity = new Vector2();
     /// <summary>
     /// Defaults to up so a jump or water entry before any input still has a direction.
     /// </summary>
@@ -150,7 +150,7 @@ public class TopDownPlayer : MonoBehaviour
         if (!isJumping)
         {
             // FixedUpdate applies it as a velocity, so MoveSpeed is in units per second.
-            speed = MoveSpeed * direction.normalized;
+            velocity = MoveSpeed * direction.normalized;
         }
 
         //--- Control del flipX ---
@@ -200,7 +200,7 @@ public class TopDownPlayer : MonoBehaviour
 
     private void FixedUpdate()
     {
-        rb.linearVelocity = speed;
+        rb.linearVelocity = velocity;
     }
 
     //-------------------------------------
@@ -240,7 +240,7 @@ public class TopDownPlayer : MonoBehaviour
         Vector3 targetPos = startPos + (Vector3)(lastMoveDirection * jumpDistance);
 
         isJumping = true;
-        speed = Vector2.zero;
+        velocity = Vector2.zero;
         // Turning simulation off lets the tween move the transform without collisions pushing
         // back.
         rb.simulated = false;
@@ -253,7 +253,7 @@ public class TopDownPlayer : MonoBehaviour
         Vector3 originalScale = transform.localScale;
 
         // Tween de scale (mitad de la duración para crecer y mitad para restaurar)
-        var tempScaleTween = Tween.Scale(transform, originalScale * jumpScaleFactor,
+        Tween.Scale(transform, originalScale * jumpScaleFactor,
             duration: jumpDuration / 2,
             ease: Ease.OutQuad)
             .OnComplete(() =>
@@ -261,7 +261,7 @@ public class TopDownPlayer : MonoBehaviour
                 Tween.Scale(transform, originalScale, duration: jumpDuration / 2, ease: Ease.InQuad);
             });
 
-        var tempMoveTween = Tween.Custom(0f, 1f, duration: jumpDuration, ease: Ease.Linear, onValueChange: t =>
+        Tween.Custom(0f, 1f, duration: jumpDuration, ease: Ease.Linear, onValueChange: t =>
         {
             Vector3 basePos = Vector3.Lerp(startPos, targetPos, t);
             // Parabola that is 0 at both ends and peaks at jumpHeight when t is 0.5 (4 × 0.5 × 0.5
