@@ -7,9 +7,9 @@ using UnityEngine;
 /// Runs a little early so every target is switched off in Awake before most other scripts start.
 /// </summary>
 [DefaultExecutionOrder(-5)]
-public abstract class SwitchDictionary<SwitchDictionaryItemBase> : MonoBehaviour
+public abstract class SwitchDictionary<TItem> : MonoBehaviour
 {
-    public SerializedDictionary<string, SwitchDictionaryItemBase> Targets = new();
+    public SerializedDictionary<string, TItem> Targets = new();
     [ReadOnly] public string CurrentKey;
     public bool SwitchDefaultOnStart;
     [ShowIf(nameof(SwitchDefaultOnStart))] public string DefaultKey;
@@ -43,7 +43,7 @@ public abstract class SwitchDictionary<SwitchDictionaryItemBase> : MonoBehaviour
 
     public virtual void FindTargets() { }
 
-    protected abstract void SwitchItem(SwitchDictionaryItemBase item, bool state = true);
+    protected abstract void SwitchItem(TItem item, bool state = true);
 
     public void SwitchAll(bool state)
     {
