@@ -19,9 +19,7 @@ public class Door : LockedInteractable
 
 	public override void Action()
 	{
-		InventoryManager inventoryManager;
-		inventoryManager = InventoryManager.instance;
-		if (requiredObjects(inventoryManager.inventoryruntime.currentObjects))
+		if (requiredObjects(InventoryManager.instance.inventoryruntime.currentObjects))
 		{
 			if(!wasActivated)
 			{
