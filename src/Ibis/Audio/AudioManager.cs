@@ -248,12 +248,7 @@ namespace Ibis.Audio
 
             private bool IsTrackPlaying(MusicClipData musicClip)
             {
-                bool isPlaying = false;
-                if (ActiveMusicPlayer != null && ActiveMusicPlayer.IsPlaying && ActiveMusicPlayer.CurrentTrack == musicClip.AudioClip)
-                {
-                    isPlaying = true;
-                }
-                return isPlaying;
+                return ActiveMusicPlayer != null && ActiveMusicPlayer.IsPlaying && ActiveMusicPlayer.CurrentTrack == musicClip.AudioClip;
             }
 
             // This class will manage the music player behaviour, explicitly starting it at a certain time

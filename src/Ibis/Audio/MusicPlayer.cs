@@ -67,7 +67,7 @@ namespace Ibis.Audio
             if (clipData.FadeOutTime > 0)
             {
                 // Stop runs only when the fade completes, so IsPlaying stays true until then.
-                audioSource.DOFade(0f, clipData.FadeOutTime).OnComplete(() => audioSource.Stop()); ;
+                audioSource.DOFade(0f, clipData.FadeOutTime).OnComplete(() => audioSource.Stop());
             }
             else
             {
