@@ -71,7 +71,7 @@ public class TopDownPlayer : MonoBehaviour
     public PlayerMask PlayerMask;
     private Rigidbody2D rb;
     private Animator Anim;
-    private InventoryManager InventoryManager;
+    private InventoryManager inventoryManager;
 
     //Events
     public static Action<MaskType> OnMaskChanged = null!;
@@ -88,7 +88,7 @@ public class TopDownPlayer : MonoBehaviour
 
     void Start()
     {
-        InventoryManager = InventoryManager.instance;
+        inventoryManager = InventoryManager.instance;
         // The saved mask is used as an index into MaskList, so this relies on MaskList keeping the
         // MaskType enum order.
         CurrentMaskIndex = (int)PlayerData.ActiveMask;
@@ -284,7 +284,7 @@ public class TopDownPlayer : MonoBehaviour
         // None returns true with index -1, so the index check sends None to ClearMask.
         if (HasMask(MaskList[CurrentMaskIndex], out int maskIndex) && maskIndex >= 0)
         {
-            PickupData data = InventoryManager.inventoryruntime.currentObjects[maskIndex];
+            PickupData data = inventoryManager.inventoryruntime.currentObjects[maskIndex];
             PlayerData.SetMask(data);
         }
         else
@@ -499,7 +499,7 @@ public class TopDownPlayer : MonoBehaviour
         if (maskType == MaskType.None)
             return true;
 
-        Inventory inventory = InventoryManager.inventoryruntime;
+        Inventory inventory = inventoryManager.inventoryruntime;
 
         if (inventory == null || inventory.currentObjects == null)
             return false;
